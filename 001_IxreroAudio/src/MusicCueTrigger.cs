@@ -1,0 +1,50 @@
+using UnityEngine;
+
+namespace Ixrero.Audio
+{
+    /// <summary>
+    /// Trigger to play a MusicCue.
+    /// </summary>
+    public class MusicCueTrigger : SoundTrigger
+    {
+        public MusicCue m_music;
+        public MusicPlayer.PlayBehaviour m_playBehaviour = MusicPlayer.PlayBehaviour.ReplacePlaylist;
+
+        [Tooltip("Time (in seconds) to fade in this music track.")]
+        public float m_fadeInTime;
+        [Tooltip("Time (in seconds) to fade out the currently playing music track.")]
+        public float m_fadeOutTime;
+        [Tooltip("If checked, both this track and the currently playing music track will fade in and out at the same time. Otherwise they will do so one after the other.")]
+        public bool m_crossfade;
+
+        private MusicPlayer m_player;
+
+        /// <summary>
+        /// Looks up the player before base.OnEnable so the base class already has its coroutine
+        /// runner.
+        /// </summary>
+        protected override void OnEnable()
+        {
+            m_player = MusicPlayer.Instance;
+            m_coroutineRunner = m_player;
+            base.OnEnable();
+        }
+
+        protected override void PlayInternal()
+        {
+            if (m_player != null)
+            {
+                m_player.Play(m_music, m_fadeInTime, m_fadeOutTime, m_crossfade, m_playBehaviour);
+            }
+        }
+
+        public override void Stop()
+        {
+            if (m_player != null)
+            {
+                // Stops whatever music is playing, even when it is not this trigger's cue.
+                m_player.StopPlayback(m_fadeOutTime);
+            }
+        }
+    }
+}
