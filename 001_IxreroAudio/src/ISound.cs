@@ -21,7 +21,7 @@ namespace Ixrero.Audio
             /// </summary>
             public enum ThrottleType
             {
-                KillOldest,
+                StopOldest,
                 DoNotPlay
             }
 

@@ -62,7 +62,7 @@ namespace Ixrero.Audio
             }
 
             // A private runtime playlist, so editing tracks never changes a playlist asset.
-            m_playlist = CreateInstance<MusicPlaylist>();
+            m_playlist = ScriptableObject.CreateInstance<MusicPlaylist>();
             m_playlist.m_fadeInTime = 0f;
             m_playlist.m_fadeOutTime = 0f;
             m_playlist.m_crossfade = true;

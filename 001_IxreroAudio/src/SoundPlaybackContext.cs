@@ -24,7 +24,7 @@ namespace Ixrero.Audio
         private readonly List<OwnedAudioSource> m_sources = new List<OwnedAudioSource>();
 
         private readonly List<ICoroutineWrapper> m_continuousRetriggerCoroutines = new List<ICoroutineWrapper>();
-        private SoundProperties m_properties = null;
+        private ISound.SoundProperties m_properties = null;
         private ICoroutineWrapper m_fadeInCoroutine;
         private float m_fadeOutTime = 0;
         private float m_volumePercentage = 1f;
@@ -115,7 +115,7 @@ namespace Ixrero.Audio
             m_continuousRetriggerCoroutines.Clear();
         }
 
-        public void Initialise(SoundProperties property)
+        public void Initialise(ISound.SoundProperties property)
         {
             m_properties = property;
             // Requires a non-null property; fade times are taken from it once here.
