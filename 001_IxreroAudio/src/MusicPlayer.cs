@@ -91,9 +91,8 @@ namespace Ixrero.Audio
 
             // Shuffles only when the copied order is Shuffled.
             m_playlist.ReShuffle();
-            // Index 0 then SetupNextTrack(-1) moves on, so a new playlist starts at its second
-            // position; with LoopPlaylist and 1 track it wraps back to 0.
-            m_playlist.CurrentTrackIndex = 0;
+            // -1 so the next-track step lands on the first position of the play order.
+            m_playlist.CurrentTrackIndex = -1;
             if (!SetupNextTrack(-1, true))
             {
                 return false;
@@ -318,9 +317,12 @@ namespace Ixrero.Audio
                 secondsToWait -= IsPlaying ? Time.deltaTime : 0f;
                 yield return null;
             }
-            // Moves on by loop type; with LoopType.None past the end it returns false, but the
-            // crossfade still runs.
-            SetupNextTrack();
+            // Moves on by loop type; with LoopType.None past the end the last track only fades out.
+            if (!SetupNextTrack())
+            {
+                m_fadeOutRoutine = StartCoroutine(AudioUtils.FadeOut(m_fadingOutSource, fadeOutTime));
+                yield break;
+            }
             StartCrossfade(fadeInTime, fadeOutTime, crossfade); //Start the next clip playing and fade in
         }
 

@@ -41,8 +41,7 @@ namespace Ixrero.Audio
         {
             if (m_player != null)
             {
-                // Uses the playlist asset's fade time, not this trigger's m_fadeOutTime.
-                m_player.StopPlayback(m_playlist.m_fadeOutTime);
+                m_player.StopPlayback(m_fadeOutTime);
             }
         }
     }

@@ -66,9 +66,8 @@ namespace Ixrero.Audio
             var sourceComponent = GetComponent<AudioSource>();
 
             sourceComponent.playOnAwake = false;
-            // The source starts muted when the manager reports audio disabled; this reads
-            // AudioManager.Instance without the null check used below.
-            sourceComponent.mute = !AudioManager.Instance.IsAudioEnabled;
+            // The source starts muted when the manager reports audio disabled.
+            sourceComponent.mute = AudioManager.Instance && !AudioManager.Instance.IsAudioEnabled;
             m_source = new OwnedAudioSource(sourceComponent);
 
             //It can be desirable to leave the rollout properties as configured in the inspector. 

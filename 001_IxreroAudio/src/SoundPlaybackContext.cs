@@ -172,9 +172,7 @@ namespace Ixrero.Audio
             }
             else
             {
-                // Fade-out starts from the context's volume, not from 1, so it takes m_volume
-                // times fadeTime.
-                m_volumePercentage = m_volume;
+                // Fade-out starts from the current level, so a full fade-out takes fadeTime.
                 percentageDeltaPerSecond *= -1f;
             }
             

@@ -165,7 +165,7 @@ namespace Ixrero.Audio
 
 			// If the object was disabled during the delay, nothing plays and m_playCount stays
 			// unchanged, so an ignored first trigger is still pending.
-			if( ! isActiveAndEnabled )
+			if( m_startDelay > 0 && ! isActiveAndEnabled )
 			{
 				yield break;
 			}
@@ -179,8 +179,8 @@ namespace Ixrero.Audio
 			m_playCount++;
 			m_playRoutine = null;
 
-			// The object is destroyed even when the play was the ignored first one.
-			if( m_destroyGameObjectOnPlay )
+			// The object is destroyed when the sound plays, not on an ignored first trigger.
+			if( m_destroyGameObjectOnPlay && ( ! m_ignoreFirst || m_playCount > 1 ) )
 			{
 				Destroy(gameObject);
 			}

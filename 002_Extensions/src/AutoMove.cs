@@ -1,12 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// SpeedScale starts at zero and nothing here sets it, so the object stays still until another
-/// script sets it.
+/// SpeedScale starts at 1, so the serialized Speed applies unless another script changes it.
 /// </summary>
 public class AutoMove : MonoBehaviour
 {
-    public float SpeedScale { get; set; }
+    public float SpeedScale { get; set; };
     [SerializeField] Vector3 Speed;
     [SerializeField] Vector3 WrapMin;
     [SerializeField] Vector3 WrapMax;

@@ -179,7 +179,7 @@ public class DataBinding : MonoBehaviour
 		}
 		catch (Exception)
 		{
-			Debug.LogError("DataConversion failed on '" + DataSourceUtils.FullNameAndPath(base.gameObject) + "', property: '" + this.m_propertyName + "'");
+			Debug.LogError("DataConversion failed on '" + GameObjectUtils.FullNameAndPath(base.gameObject) + "', property: '" + this.m_propertyName + "'");
 		}
 		// The inversion is applied after conversion and only when the target type is bool.
 		if (to == IDataSource.s_boolType && this.m_oppositeBoolValue)

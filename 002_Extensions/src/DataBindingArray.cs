@@ -202,7 +202,7 @@ public class DataBindingArray : MonoBehaviour
 			objectCount = m_maxItems;
 		}
 
-		m_instantiatedObjects = new DataBindingArrayChild[m_childIndexOverride >= 0 ? 1 : (m_maxItems > 0 ? m_maxItems : objectCount)];
+		m_instantiatedObjects = new DataBindingArrayChild[objectCount];
 		if (m_prefabOverrides.Count > 0)
 		{
 			m_cachedSubTypes = new string[m_instantiatedObjects.Length];

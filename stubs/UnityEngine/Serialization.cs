@@ -33,6 +33,26 @@ namespace UnityEngine.Serialization
             return fields;
         }
 
+        // What Instantiate copies: the serialized fields, and all settings of the engine's own components.
+        internal static FieldInfo[] ForClone(Type type)
+        {
+            if (!s_cloneFields.TryGetValue(type, out FieldInfo[] fields))
+            {
+                var list = new List<FieldInfo>(Of(type));
+                for (Type t = type; t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+                {
+                    if (t.Assembly != typeof(Object).Assembly) { continue; }
+                    list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .Where(f => !f.IsInitOnly && !list.Contains(f)));
+                }
+                fields = list.ToArray();
+                s_cloneFields[type] = fields;
+            }
+            return fields;
+        }
+
+        private static readonly Dictionary<Type, FieldInfo[]> s_cloneFields = new Dictionary<Type, FieldInfo[]>();
+
         internal static bool IsSerializableClass(Type t)
             => t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
                && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
@@ -140,7 +160,7 @@ namespace UnityEngine
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            foreach (FieldInfo f in SerializedFields.Of(from.GetType()))
+            foreach (FieldInfo f in from is Component ? SerializedFields.ForClone(from.GetType()) : SerializedFields.Of(from.GetType()))
             {
                 f.SetValue(to, CopyValue(f.GetValue(from), map));
             }

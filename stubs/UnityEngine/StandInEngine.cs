@@ -133,6 +133,7 @@ namespace UnityEngine
             {
                 foreach (Transform child in go.transform.m_children.ToArray()) { DestroyNow(child.gameObject); }
                 bool active = go.activeInHierarchy;
+                go.m_activeSelf = false; // as in Unity: inactive during its OnDisable and OnDestroy
                 foreach (Component c in go.m_components.ToArray()) { DestroyComponent(c, active); }
                 go.transform.m_parent?.m_children.Remove(go.transform);
                 go.m_destroyed = true;
