@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class AutoMove : MonoBehaviour
 {
-    public float SpeedScale { get; set; };
+    public float SpeedScale { get; set; } = 1f;
     [SerializeField] Vector3 Speed;
     [SerializeField] Vector3 WrapMin;
     [SerializeField] Vector3 WrapMax;

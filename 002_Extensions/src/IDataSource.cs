@@ -40,6 +40,10 @@ public interface IDataSource
 
 	static object ConvertFromTo(object value, Type to, string format, DataSourceUtils.Operator op, int compareTo)
 	{
+		if (to == typeof(string))
+		{
+			return string.IsNullOrEmpty(format) ? value?.ToString() : string.Format(format, value);
+		}
 		if (to.IsInstanceOfType(value))
 		{
 			return value;
@@ -60,10 +64,6 @@ public interface IDataSource
 				case DataSourceUtils.Operator.GreaterThanOrEqualTo: return comparison >= 0;
 				default: return comparison != 0;
 			}
-		}
-		if (to == typeof(string))
-		{
-			return string.IsNullOrEmpty(format) ? value?.ToString() : string.Format(format, value);
 		}
 		return Convert.ChangeType(value, to);
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Returns this transform to its starting local offset each frame. If geometry lies between the
-/// current position and that offset, it stops WallBackoff off the surface instead.
+/// parent and that offset, it stops WallBackoff off the surface instead.
 /// </summary>
 public class RaycastControlLocalPosition : MonoBehaviour
 {
@@ -18,7 +18,7 @@ public class RaycastControlLocalPosition : MonoBehaviour
     private void LateUpdate()
     {
         Vector3 worldPos = transform.parent.TransformPoint(m_target);
-        if (Physics.Linecast(transform.position, worldPos, out RaycastHit hit, ~0, QueryTriggerInteraction.Ignore))
+        if (Physics.Linecast(transform.parent.position, worldPos, out RaycastHit hit, ~0, QueryTriggerInteraction.Ignore))
         {
             transform.position = hit.point + hit.normal * WallBackoff;
         }
@@ -30,6 +30,6 @@ public class RaycastControlLocalPosition : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-        GizmoUtils.DrawLine(transform.parent.position, transform.position + transform.parent.TransformPoint(m_target), Color.red);
+        GizmoUtils.DrawLine(transform.parent.position, transform.parent.TransformPoint(m_target), Color.red);
     }
 }

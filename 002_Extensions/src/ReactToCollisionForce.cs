@@ -57,7 +57,7 @@ public class ReactToCollisionForce : MonoBehaviour
 
         // Only the first contact is used. A hit along the surface gives near zero, for example a
         // dot of 0.5 with mass 2 and speed 4 gives 4.
-        return Mathf.Clamp01(Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity)) * collision.rigidbody.mass * collision.relativeVelocity.magnitude;
+        return Mathf.Clamp01(Vector3.Dot(collision.contacts[0].normal, collision.relativeVelocity.normalized)) * collision.rigidbody.mass * collision.relativeVelocity.magnitude;
     }
 
 }

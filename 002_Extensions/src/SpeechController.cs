@@ -22,8 +22,8 @@ public class SpeechController : MonoBehaviour
         }
 
         // Retried every frame, so the quest popup appears once the mission unlocks or the react
-        // popup closes.
-        if (currentPopupType != PopupType.Quest)
+        // popup closes, and hides once the mission locks or completes.
+        if (currentPopupType != PopupType.Quest || !CanShowQuestPopup())
         {
             SetPopup(PopupType.Quest);
         }

@@ -29,7 +29,6 @@ public class Tag : MonoBehaviour
     {
         if (TaggedObjects.TryGetValue(tag.GetHashCode(), out List<GameObject> objects))
             objects.Remove(gameObject);
-        TaggedObjects[tag.GetHashCode()] = objects;
     }
 
     /// <summary>

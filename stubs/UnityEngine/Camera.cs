@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault();
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
     }
 
     public class Material : Object

@@ -70,7 +70,7 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) { result.Add(go); }
                 foreach (Component c in go.m_components)
                 {
-                    if (type.IsInstanceOfType(c) && IsAlive(c) && (!(c is Behaviour b) || b.enabled)) { result.Add(c); }
+                    if (type.IsInstanceOfType(c) && IsAlive(c)) { result.Add(c); }
                 }
             }
             return result.ToArray();

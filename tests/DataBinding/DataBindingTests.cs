@@ -200,7 +200,9 @@ public class DataBindingTests : SceneTest
         m.ShowCursor.SetValue(false);
         var report = new GameObject("Report").AddComponent<UserReportingScript>();
         new GameObject("Cam", typeof(Camera));
-        new GameObject("Player", typeof(Rigidbody), typeof(SphereCollider), typeof(PlayerController));
+        var pc = new GameObject("P", typeof(Rigidbody), typeof(SphereCollider), typeof(Animator), typeof(PlayerController)).GetComponent<PlayerController>();
+        foreach (var (f, o) in new (string, object)[] { ("Animator", pc.GetComponent<Animator>()), ("VisualRoot", pc.transform), ("GroundProbeRotator", pc.transform) })
+            typeof(PlayerController).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pc, o);
         Assert.Equal((true, true), (m.ShowMissions.GetTypedValue(), m.ShowCursor.GetTypedValue()));
         Input.SetButton("ToggleMissions", true);
         StandInEngine.RunFrame();

@@ -1,11 +1,14 @@
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>Builds in code what the player prefab wires.</summary>
 static class PlayerRig
 {
-    public static void Set(object o, string field, object value) => Field(o, field).SetValue(o, value);
-    public static object Get(object o, string field) => Field(o, field).GetValue(o);
+    public static void Set(object o, params (string f, object v)[] fields)
+    {
+        foreach (var (f, v) in fields) { Field(o, f).SetValue(o, v); }
+    }
+
+    public static object Get(object o, string f) => Field(o, f).GetValue(o);
     static FieldInfo Field(object o, string f) => o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
     public static Transform Node(string name, Transform parent, Vector3 local = default)
@@ -25,30 +28,35 @@ static class PlayerRig
         return go;
     }
 
-    public static PlayerController Player(Vector3 pos)
+    public static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
+
+    public static void Floor() => Box("Floor", V(0, -0.5f, 0), V(100, 1, 100), true).GetComponent<Rigidbody>().isKinematic = true;
+
+    public static void Near(Vector3 e, Vector3 a) => Xunit.Assert.True(Vector3.Distance(e, a) < 0.02f, $"{e} != {a}");
+
+    public static void Click(int button)
+    {
+        Input.SetMouseButton(button, true);
+        StandInEngine.RunFrame();
+        Input.SetMouseButton(button, false);
+    }
+
+    // What the player prefab wires, and a main camera.
+    public static PlayerController Player()
     {
         new GameObject("Camera").AddComponent<Camera>();
         var go = new GameObject("Player");
         go.AddComponent<Rigidbody>().useGravity = false;
         go.AddComponent<SphereCollider>();
         var p = go.AddComponent<PlayerController>();
-        Transform t = go.transform, ground = Node("GroundRot", t), lip = Node("LipRot", t);
-        Transform lipProbe = Node("Lip", lip);
+        Transform t = go.transform, ground = Node("GroundRot", t), lip = Node("LipRot", t), lipProbe = Node("Lip", lip);
         lipProbe.localRotation = Quaternion.Euler(-90f, 0f, 0f);
-        Set(p, "Animator", go.AddComponent<Animator>());
-        Set(p, "GroundProbes", new[] { Node("Ground", ground) });
-        Set(p, "GroundProbeRotator", ground);
-        Set(p, "LipProbes", new[] { lipProbe });
-        Set(p, "LipProbeRotator", lip);
-        Set(p, "DetectCliffProbesRotator", Node("CliffRot", t));
-        Set(p, "VisualRoot", new GameObject("Visual").transform);
-        Set(p, "ClimableLayerMask", (LayerMask)~0);
-        foreach (var (f, v) in new[] { ("MoveSpeed", 4f), ("Gravity", 10f), ("SurfaceAlignSpeed", 10f), ("GroundProbeDistance", 1.5f),
-            ("LipProbeDistance", 1.5f), ("FloorStickGravity", 5f), ("AccelerationRate", 9f), ("GrabDistance", 1f), ("GrabSphereSize", 0.5f) })
-        {
-            Set(p, f, v);
-        }
-        t.position = pos;
+        Set(p, ("Animator", go.AddComponent<Animator>()), ("GroundProbes", new[] { Node("Ground", ground) }), ("GroundProbeRotator", ground),
+            ("LipProbes", new[] { lipProbe }), ("LipProbeRotator", lip), ("DetectCliffProbesRotator", Node("CliffRot", t)),
+            ("VisualRoot", new GameObject("Visual").transform), ("ClimableLayerMask", (LayerMask)~0), ("MoveSpeed", 4f), ("Gravity", 10f),
+            ("SurfaceAlignSpeed", 10f), ("GroundProbeDistance", 1.5f), ("LipProbeDistance", 1.5f), ("FloorStickGravity", 5f),
+            ("AccelerationRate", 9f), ("GrabDistance", 1f), ("GrabSphereSize", 0.6f));
+        t.position = V(0, 0.5f, 0);
         return p;
     }
 }

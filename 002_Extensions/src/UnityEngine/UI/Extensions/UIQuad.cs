@@ -123,7 +123,7 @@ namespace UnityEngine.UI.Extensions
 
 			// Each corner colour is tinted by the graphic's overall colour.
 			m_vbo [0].color = m_topLeft.m_color * color;
-			m_vbo [1].color = m_topRight.m_color;
+			m_vbo [1].color = m_topRight.m_color * color;
 			m_vbo [2].color = m_bottomRight.m_color * color;
 			m_vbo [3].color = m_bottomLeft.m_color * color;
 
