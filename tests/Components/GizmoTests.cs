@@ -24,7 +24,7 @@ public class GizmoTests : SceneTest
         GizmoUtils.DrawLine(Vector3.zero, Vector3.one, Color.yellow);
         GizmoUtils.DrawText(Vector3.zero, "label", Color.white);
         Assert.Equal(new[] { ("WireCube", Vector3.up, Vector3.one, Color.red, trs), ("Cube", Vector3.up, Vector3.one, Color.green, trs),
-            ("Line", Vector3.zero, Vector3.one, Color.yellow, Matrix4x4.identity) }, Gizmos.Drawn);
+            ("Line", Vector3.zero, Vector3.one, Color.yellow, Matrix4x4.identity), ("Text:label", Vector3.zero, Vector3.zero, Color.white, Matrix4x4.identity) }, Gizmos.Drawn);
         Assert.Equal((Color.blue, Matrix4x4.identity), (Gizmos.color, Gizmos.matrix));
     }
 
@@ -41,7 +41,7 @@ public class GizmoTests : SceneTest
         Assert.Equal(("Line", Vector3.zero, target.transform.position), Gizmos.Drawn.Select(d => (d.kind, d.a, d.b)).Single());
 
         var checkpoint = new GameObject("checkpoint").AddComponent<Checkpoint>();
-        Assert.Equal(new[] { ("Cube", Color.green) }, Drawn(checkpoint).Select(d => (d.Item1, d.Item4)));
+        Assert.Equal(new[] { ("Text:checkpoint", Color.white), ("Cube", Color.green) }, Drawn(checkpoint).Select(d => (d.Item1, d.Item4)));
 
         var volume = new GameObject("volume").AddComponent<ObjectTriggerVolume>();
         volume.transform.position = Vector3.right;
