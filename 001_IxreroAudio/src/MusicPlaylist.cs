@@ -81,12 +81,8 @@ namespace Ixrero.Audio
                 return;
             }
 
-            // The order is rebuilt only when empty, so tracks added after OnEnable are missing
-            // from it until it is emptied.
-            if (m_order.Count == 0)
-            {
-                CreateTrackOrder();
-            }
+            // Rebuilt from the current tracks, so tracks added after OnEnable are shuffled too.
+            CreateTrackOrder();
 
             // Draws without replacement so every index appears once, in random order.
             var shuffledIndexes = new List<int>();

@@ -3,7 +3,7 @@
 // Gizmos.Drawn as kind "Text:" + its text, in the style's text colour.
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 
     public class GUIStyleState
     {

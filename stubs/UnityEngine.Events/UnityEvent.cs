@@ -23,7 +23,6 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
         public Object GetPersistentTarget(int index) => m_PersistentCalls[index].m_Target;
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].m_MethodName;
 
         /// <summary>Stand-in only: adds a listener as the inspector would save it.</summary>
         public void AddPersistentListener(Object target, string methodName)
@@ -45,7 +44,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => Listeners.Add(call);
         public void RemoveListener(UnityAction call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
         private List<UnityAction> Listeners => m_listeners ??= new List<UnityAction>();
 
         public void Invoke()
@@ -62,7 +60,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => Listeners.Remove(call);
-        public void RemoveAllListeners() => Listeners.Clear();
         private List<UnityAction<T0>> Listeners => m_listeners ??= new List<UnityAction<T0>>();
 
         public void Invoke(T0 arg0)

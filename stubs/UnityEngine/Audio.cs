@@ -5,26 +5,24 @@ using System;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioDataLoadState { Unloaded, Loaded }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     public sealed class AudioClip : Object
     {
         private int m_samples;
         private int m_frequency;
-        private int m_channels;
 
         public float length => m_frequency > 0 ? (float)m_samples / m_frequency : 0f;
         public int samples => m_samples;
         public int frequency => m_frequency;
-        public int channels => m_channels;
         public AudioDataLoadState loadState { get; private set; }
 
         /// <summary>Creates a silent clip of the given length in samples.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, m_samples = lengthSamples, m_channels = channels, m_frequency = frequency, loadState = AudioDataLoadState.Loaded };
+            return new AudioClip { name = name, m_samples = lengthSamples, m_frequency = frequency, loadState = AudioDataLoadState.Loaded };
         }
 
         public bool LoadAudioData()

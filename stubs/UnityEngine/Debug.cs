@@ -22,13 +22,10 @@ namespace UnityEngine
 
         public static void Log(object message) => Raise(message?.ToString() ?? "Null", LogType.Log);
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Raise(message?.ToString() ?? "Null", LogType.Warning);
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Raise(message?.ToString() ?? "Null", LogType.Error);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogAssertion(object message) => Raise(message?.ToString() ?? "Null", LogType.Assert);
 
         public static void LogException(Exception exception)
@@ -38,14 +35,8 @@ namespace UnityEngine
             Application.RaiseLog(condition, exception.StackTrace ?? "", LogType.Exception);
         }
 
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
     }
 
     public static class StackTraceUtility
@@ -67,7 +58,6 @@ namespace UnityEngine
         public static int QuitCount { get; set; }
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static string dataPath => DataPathSetting;
         public static string persistentDataPath => PersistentDataPathSetting;
 

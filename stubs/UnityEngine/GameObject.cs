@@ -8,15 +8,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
         private Transform m_transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, new Type[0]) { }
 
@@ -38,11 +34,9 @@ namespace UnityEngine
         }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => m_activeSelf;
-        public bool isStatic { get; set; }
 
         public bool activeInHierarchy
         {
@@ -63,8 +57,6 @@ namespace UnityEngine
             if (before != after) { StandInEngine.HierarchyActiveChanged(this, after); }
         }
 
-        public bool CompareTag(string other) => tag == other;
-
         internal Component AttachComponent(Type type)
         {
             var component = (Component)Activator.CreateInstance(type, true);
@@ -80,10 +72,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (needed != null && GetComponent(needed) == null) { AddComponent(needed); }
-                }
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) { AddComponent(req.m_Type0); }
             }
             if (typeof(Transform).IsAssignableFrom(type))
             {
@@ -125,12 +114,6 @@ namespace UnityEngine
 
         public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && IsAlive(c)).ToArray();
 
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
@@ -157,8 +140,6 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type, bool includeInactive = false)
             => GetComponentsInParent(type, includeInactive).FirstOrDefault();
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
         {
             var result = new List<Component>();
@@ -169,27 +150,21 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName)
         {
             bool received = false;
             foreach (Component c in m_components.ToArray())
             {
                 if (c is MonoBehaviour && IsAlive(c))
                 {
-                    received |= value == null ? StandInEngine.SendMessageTo(c, methodName) : StandInEngine.SendMessageTo(c, methodName, value);
+                    received |= StandInEngine.SendMessageTo(c, methodName);
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
             {
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
             }
         }
-
-        public static GameObject Find(string name) => StandInEngine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
     }
 
     public class Component : Object
@@ -207,25 +182,13 @@ namespace UnityEngine
             set { if (m_gameObject != null) { m_gameObject.name = value; } else { base.name = value; } }
         }
 
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string other) => gameObject.CompareTag(other);
-
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public Component GetComponent(string typeName) => gameObject.GetComponent(typeName);
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public Component[] GetComponents(Type type) => gameObject.GetComponents(type);
-        public void GetComponents<T>(List<T> results) => gameObject.GetComponents(results);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-
-        public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => gameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -257,26 +220,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine) => StandInEngine.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            object result = GetType().GetMethod(methodName, StandInEngine.AnyInstance)?.Invoke(this, null);
-            return result is IEnumerator e ? StartCoroutine(e) : null;
-        }
-
         public void StopCoroutine(Coroutine routine) => StandInEngine.StopCoroutine(routine);
-        public void StopCoroutine(IEnumerator routine) => StandInEngine.StopCoroutine(this, routine);
-        public void StopAllCoroutines() => StandInEngine.StopAllCoroutines(this);
 
-        public void Invoke(string methodName, float time) => StandInEngine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StandInEngine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => StandInEngine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => StandInEngine.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => StandInEngine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
+        public void Invoke(string methodName, float time) => StandInEngine.AddInvoke(this, methodName, time);
     }
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum KeyCode { None = 0, Space = 32, A = 97, D = 100, S = 115, W = 119, F5 = 286 }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Input
     {
@@ -46,7 +46,6 @@ namespace UnityEngine
                 s_held.Clear();
                 s_axes.Clear();
                 Cursor.lockState = CursorLockMode.None;
-                Cursor.visible = true;
             };
         }
     }
@@ -54,6 +53,5 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
     }
 }

@@ -25,14 +25,6 @@ namespace UnityEngine
         public float m23;
         public float m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int row, int column]
         {
             get { return this[row + column * 4]; }
@@ -108,76 +100,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity
-        {
-            get { return this == identity; }
-        }
-
         public Vector4 GetColumn(int index)
         {
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
-        }
-
-        public Vector3 GetPosition()
-        {
-            return new Vector3(m03, m13, m23);
-        }
-
-        // Lengths of the first three columns.
-        public Vector3 lossyScale
-        {
-            get
-            {
-                return new Vector3(
-                    ((Vector3)GetColumn(0)).magnitude,
-                    ((Vector3)GetColumn(1)).magnitude,
-                    ((Vector3)GetColumn(2)).magnitude);
-            }
-        }
-
-        // The rotation whose forward and up follow the matrix's third and second columns.
-        public Quaternion rotation
-        {
-            get { return Quaternion.LookRotation(GetColumn(2), GetColumn(1)); }
-        }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x;
-            m.m13 = vector.y;
-            m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = vector.x;
-            m.m11 = vector.y;
-            m.m22 = vector.z;
-            return m;
         }
 
         public static Matrix4x4 Rotate(Quaternion q)
@@ -213,40 +138,6 @@ namespace UnityEngine
             return m;
         }
 
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            this = TRS(pos, q, s);
-        }
-
-        public Matrix4x4 transpose
-        {
-            get { return Transpose(this); }
-        }
-
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            Matrix4x4 r = new Matrix4x4();
-            for (int row = 0; row < 4; row++)
-            {
-                for (int col = 0; col < 4; col++)
-                {
-                    r[row, col] = m[col, row];
-                }
-            }
-            return r;
-        }
-
-        public float determinant
-        {
-            get
-            {
-                double[] a = ToArray(this);
-                double det;
-                Invert(a, out det);
-                return (float)det;
-            }
-        }
-
         // The zero matrix when this one cannot be inverted.
         public Matrix4x4 inverse
         {
@@ -256,8 +147,7 @@ namespace UnityEngine
         public static Matrix4x4 Inverse(Matrix4x4 m)
         {
             double[] a = ToArray(m);
-            double det;
-            double[] inv = Invert(a, out det);
+            double[] inv = Invert(a);
             if (inv == null)
             {
                 return zero;
@@ -282,8 +172,8 @@ namespace UnityEngine
         }
 
         // Gauss-Jordan elimination with partial pivoting on a row-major 4x4; returns the row-major
-        // inverse, or null when the matrix is singular. det receives the determinant (0 if singular).
-        private static double[] Invert(double[] source, out double det)
+        // inverse, or null when the matrix is singular.
+        private static double[] Invert(double[] source)
         {
             double[] a = (double[])source.Clone();
             double[] inv = new double[16];
@@ -291,7 +181,6 @@ namespace UnityEngine
             {
                 inv[i * 4 + i] = 1.0;
             }
-            det = 1.0;
             for (int col = 0; col < 4; col++)
             {
                 int pivot = col;
@@ -307,7 +196,6 @@ namespace UnityEngine
                 }
                 if (best < 1e-30)
                 {
-                    det = 0.0;
                     return null;
                 }
                 if (pivot != col)
@@ -321,10 +209,8 @@ namespace UnityEngine
                         inv[col * 4 + k] = inv[pivot * 4 + k];
                         inv[pivot * 4 + k] = t;
                     }
-                    det = -det;
                 }
                 double p = a[col * 4 + col];
-                det *= p;
                 for (int k = 0; k < 4; k++)
                 {
                     a[col * 4 + k] /= p;
@@ -377,18 +263,6 @@ namespace UnityEngine
                 lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w);
         }
 
-        // Full transform of a point, divided by the resulting w.
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1f);
-            float w = r.w;
-            if (w == 0f)
-            {
-                return new Vector3(r.x, r.y, r.z);
-            }
-            return new Vector3(r.x / w, r.y / w, r.z / w);
-        }
-
         // Transform of a point by the upper 3x4 part (no projection).
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
@@ -396,28 +270,6 @@ namespace UnityEngine
                 m00 * point.x + m01 * point.y + m02 * point.z + m03,
                 m10 * point.x + m11 * point.y + m12 * point.z + m13,
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        // Transform of a direction by the upper 3x3 part (translation ignored).
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return lhs.GetColumn(0) == rhs.GetColumn(0)
-                && lhs.GetColumn(1) == rhs.GetColumn(1)
-                && lhs.GetColumn(2) == rhs.GetColumn(2)
-                && lhs.GetColumn(3) == rhs.GetColumn(3);
-        }
-
-        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Matrix4x4 other)

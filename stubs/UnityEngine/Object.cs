@@ -12,12 +12,9 @@ namespace UnityEngine
         private static int s_nextId = 1;
         private readonly int m_instanceId = s_nextId++;
         internal bool m_destroyed;
-        internal bool m_destroyPending;
         internal bool m_dontDestroyOnLoad;
 
         public virtual string name { get; set; } = "";
-
-        public int GetInstanceID() => m_instanceId;
 
         internal static bool IsAlive(Object o) => !ReferenceEquals(o, null) && !o.m_destroyed;
 
@@ -42,7 +39,6 @@ namespace UnityEngine
         {
             if (!IsAlive(obj)) { return; }
             if (t > 0f) { StandInEngine.ScheduleDestroy(obj, Time.time + t); return; }
-            obj.m_destroyPending = true;
             StandInEngine.ScheduleDestroy(obj, -1f);
         }
 
@@ -76,18 +72,10 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
             => (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Cloner.Clone(original, null, true, position, rotation);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Cloner.Clone(original, parent, true, position, rotation);
     }
 
     public class ScriptableObject : Object

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     public struct LayerMask
     {
@@ -30,10 +30,7 @@ namespace UnityEngine
 
     public struct ContactPoint
     {
-        public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
     }
 
     public class Collision
@@ -42,8 +39,6 @@ namespace UnityEngine
         public ContactPoint[] contacts { get; internal set; }
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody => collider.attachedRigidbody;
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -86,7 +81,7 @@ namespace UnityEngine
             => AllColliders().Where(c => (c.ClosestPoint(position) - position).magnitude <= radius).ToArray();
 
         // How deep a is in b (negative: the gap between them); n is the way to push a out of b.
-        private static float Contact(Collider a, Collider b, out Vector3 n, out Vector3 point)
+        private static float Contact(Collider a, Collider b, out Vector3 n)
         {
             if (a is SphereCollider sa)
             {
@@ -95,11 +90,10 @@ namespace UnityEngine
                 {
                     Vector3 d = c - sb.WorldCenter;
                     n = d.sqrMagnitude > 1e-12f ? d.normalized : Vector3.up;
-                    point = sb.WorldCenter + n * sb.WorldRadius;
                     return sa.WorldRadius + sb.WorldRadius - d.magnitude;
                 }
                 var box = (BoxCollider)b;
-                point = box.ClosestPoint(c);
+                Vector3 point = box.ClosestPoint(c);
                 if ((c - point).sqrMagnitude > 1e-12f)
                 {
                     n = (c - point).normalized;
@@ -114,12 +108,11 @@ namespace UnityEngine
                 }
                 ln[k] = l[k] < 0f ? -1f : 1f;
                 n = box.transform.rotation * ln;
-                point = c + n * (h[k] - Mathf.Abs(l[k]));
                 return sa.WorldRadius + h[k] - Mathf.Abs(l[k]);
             }
             if (b is SphereCollider)
             {
-                float depth = Contact(b, a, out n, out point);
+                float depth = Contact(b, a, out n);
                 n = -n;
                 return depth;
             }
@@ -137,7 +130,6 @@ namespace UnityEngine
                     n = Vector3.Dot(dist, axis) < 0f ? -axis : axis;
                 }
             }
-            point = bb.ClosestPoint(ba.WorldCenter);
             return best;
         }
 
@@ -151,12 +143,12 @@ namespace UnityEngine
             return Mathf.Abs(Vector3.Dot(ax[0], axis)) * h.x + Mathf.Abs(Vector3.Dot(ax[1], axis)) * h.y + Mathf.Abs(Vector3.Dot(ax[2], axis)) * h.z;
         }
 
-        private static Collision Hit(Collider self, Collider other, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
+        private static Collision Hit(Collider other, Vector3 relativeVelocity, Vector3 normal)
             => new Collision
             {
                 collider = other,
                 relativeVelocity = relativeVelocity,
-                contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other } },
+                contacts = new[] { new ContactPoint { normal = normal } },
             };
 
         private static void Step()
@@ -186,20 +178,20 @@ namespace UnityEngine
                     bool da = ra != null && ra.IsDynamic, db = rb != null && rb.IsDynamic;
                     if (a.isTrigger || b.isTrigger)
                     {
-                        if (Contact(a, b, out _, out _) <= 0f) { continue; }
+                        if (Contact(a, b, out _) <= 0f) { continue; }
                         triggers.Add((a, b));
                         if (!s_triggers.Contains((a, b))) { messages.Add((a, "OnTriggerEnter", b)); messages.Add((b, "OnTriggerEnter", a)); }
                         continue;
                     }
                     if (!da && !db) { continue; }
-                    float depth = Contact(a, b, out Vector3 n, out Vector3 p);
+                    float depth = Contact(a, b, out Vector3 n);
                     if (depth < -1e-3f) { continue; }
                     touching.Add((a, b));
                     Vector3 va = da ? ra.velocity : Vector3.zero, vb = db ? rb.velocity : Vector3.zero;
                     if (!s_touching.Contains((a, b)))
                     {
-                        messages.Add((a, "OnCollisionEnter", Hit(a, b, vb - va, p, n)));
-                        messages.Add((b, "OnCollisionEnter", Hit(b, a, va - vb, p, -n)));
+                        messages.Add((a, "OnCollisionEnter", Hit(b, vb - va, n)));
+                        messages.Add((b, "OnCollisionEnter", Hit(a, va - vb, -n)));
                     }
                     if (depth <= 0f) { continue; }
                     float wa = da ? 1f / ra.mass : 0f, wb = db ? 1f / rb.mass : 0f, w = wa + wb;

@@ -35,7 +35,6 @@ namespace UnityEngine
             public MonoBehaviour m_target;
             public string m_method;
             public float m_time;
-            public float m_repeat;
         }
 
         internal static IEnumerable<GameObject> AllGameObjects() => s_gameObjects.Where(g => !g.m_destroyed).ToArray();
@@ -158,7 +157,7 @@ namespace UnityEngine
             if (c.m_destroyed) { return; }
             if (active && c.m_awoken && c is Behaviour b && b.enabled) { SendMessageTo(c, "OnDisable"); }
             if (c.m_awoken) { SendMessageTo(c, "OnDestroy"); }
-            if (c is MonoBehaviour mb) { StopAllCoroutines(mb); CancelInvoke(mb, null); }
+            if (c is MonoBehaviour mb) { StopAllCoroutines(mb); CancelInvoke(mb); }
             c.m_destroyed = true;
             s_components.Remove(c);
         }
@@ -196,11 +195,6 @@ namespace UnityEngine
             s_coroutines.Remove(coroutine);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in s_coroutines.Where(c => c.m_owner == owner && c.m_stack.Contains(routine)).ToArray()) { StopCoroutine(c); }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in s_coroutines.Where(c => c.m_owner == owner).ToArray()) { StopCoroutine(c); }
@@ -231,7 +225,6 @@ namespace UnityEngine
                 if (current is IEnumerator nested) { c.m_stack.Push(nested); continue; }
                 c.m_wait = current;
                 if (current is WaitForSeconds w) { c.m_resumeTime = Time.time + w.m_seconds; }
-                if (current is WaitForSecondsRealtime wr) { c.m_resumeTime = Time.unscaledTime + wr.waitTime; }
                 c.m_resumeFrame = Time.frameCount;
                 return;
             }
@@ -243,20 +236,15 @@ namespace UnityEngine
             {
                 case WaitForEndOfFrame _: return false;
                 case WaitForSeconds _: return Time.time >= c.m_resumeTime - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.unscaledTime >= c.m_resumeTime - 1e-5f;
                 case Coroutine other: return other.m_done;
-                case CustomYieldInstruction custom: return !custom.keepWaiting;
                 default: return c.m_resumeFrame < Time.frameCount;
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
-            => s_invokes.Add(new InvokeTimer { m_target = target, m_method = method, m_time = Time.time + time, m_repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
+            => s_invokes.Add(new InvokeTimer { m_target = target, m_method = method, m_time = Time.time + time });
 
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-            => s_invokes.RemoveAll(i => i.m_target == target && (method == null || i.m_method == method));
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) => s_invokes.Any(i => i.m_target == target && i.m_method == method);
+        internal static void CancelInvoke(MonoBehaviour target) => s_invokes.RemoveAll(i => i.m_target == target);
 
         // ---------------------------------------------------------------- frames
 
@@ -275,7 +263,6 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.deltaTime = FrameTime * Time.timeScale;
-            Time.unscaledDeltaTime = FrameTime;
             Time.frameCount++;
 
             CallOnActive("FixedUpdate");
@@ -305,7 +292,7 @@ namespace UnityEngine
             {
                 if (Time.time < timer.m_time - 1e-5f || !s_invokes.Contains(timer)) { continue; }
                 if (!Object.IsAlive(timer.m_target)) { s_invokes.Remove(timer); continue; }
-                if (timer.m_repeat > 0f) { timer.m_time += timer.m_repeat; } else { s_invokes.Remove(timer); }
+                s_invokes.Remove(timer);
                 if (timer.m_target.gameObject.activeInHierarchy) { SendMessageTo(timer.m_target, timer.m_method); }
             }
             AfterUpdate?.Invoke();

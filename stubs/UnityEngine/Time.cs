@@ -4,19 +4,16 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime => StandInEngine.FrameTime;
 
         internal static void Reset()
         {
             deltaTime = StandInEngine.FrameTime;
-            unscaledDeltaTime = StandInEngine.FrameTime;
             time = 0f;
             unscaledTime = 0f;
             realtimeSinceStartup = 0f;

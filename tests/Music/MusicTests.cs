@@ -57,6 +57,10 @@ public class MusicTests : SceneTest
         var order = Enumerable.Range(0, 6).Select(i => { p.PlayTrack(i); return Now(p); }).ToArray();
         Assert.Equal(first, order[0]);
         Assert.NotEqual(Enumerable.Range(0, 6).Select(i => "c" + i), order);
+        var bigger = List(LT.LoopPlaylist, 0f, Cues(8));
+        bigger.m_playOrder = MusicPlaylist.PlayOrder.Shuffled;
+        p.Play(bigger, 0f, 0f, true);
+        Assert.Equal(8, Enumerable.Range(0, 8).Select(i => { p.PlayTrack(i); return Now(p); }).Distinct().Count());
     }
 
     [Fact]
