@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,4 +12,21 @@ public abstract class SceneTest
         Debug.PrintToConsole = false;
         StandInEngine.NewScene();
     }
+
+    /// <summary>Sets serialized fields, as the inspector would.</summary>
+    internal static T Set<T>(T o, string field, object value)
+    {
+        Field(o, field).SetValue(o, value);
+        return o;
+    }
+
+    internal static T Set<T>(T o, params (string field, object value)[] fields)
+    {
+        foreach (var (f, v) in fields) { Set(o, f, v); }
+        return o;
+    }
+
+    internal static object Get(object o, string field) => Field(o, field).GetValue(o);
+
+    static FieldInfo Field(object o, string f) => o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,9 +6,6 @@ using Xunit;
 
 public class ComponentTests : SceneTest
 {
-    internal static void Set(object o, string field, object value)
-        => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-
     [Fact]
     public void RandomText_PicksALineOnEachEnable_AndTestMeshProControlsFlipOneStyleAtATime()
     {

@@ -45,8 +45,8 @@ public class GizmoTests : SceneTest
 
         var volume = new GameObject("volume").AddComponent<ObjectTriggerVolume>();
         volume.transform.position = Vector3.right;
-        ComponentTests.Set(volume, "Objects", new[] { target.gameObject });
-        ((UnityEvent)typeof(ObjectTriggerVolume).GetField("OnObjectEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(volume)).AddPersistentListener(target, "Awake");
+        Set(volume, "Objects", new[] { target.gameObject });
+        ((UnityEvent)Get(volume, "OnObjectEnter")).AddPersistentListener(target, "Awake");
         Assert.Equal(new[] { "Cube", "WireCube", "Line", "Line" }, Drawn(volume).Select(d => d.Item1));
         Assert.All(Drawn(volume).Skip(2), d => Assert.Equal((Vector3.right, target.transform.position), (d.Item2, d.Item3)));
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -152,8 +151,7 @@ public class DataBindingTests : SceneTest
         Src.Instance.Items.SetValue(items);
         var a = List(Template("Row"));
         a.m_prefabOverrides.Add(Template("Gem"));
-        var types = typeof(DataBindingArray).GetField("m_prefabTypes", BindingFlags.NonPublic | BindingFlags.Instance);
-        ((List<string>)types.GetValue(a)).Add(typeof(Gem).FullName);
+        ((List<string>)Get(a, "m_prefabTypes")).Add(typeof(Gem).FullName);
         a.m_childrenToInstantiateEachFrame = 2;
         a.m_frameWaitBeforeNextInstantiation = 2;
         int done = 0;
@@ -202,7 +200,7 @@ public class DataBindingTests : SceneTest
         new GameObject("Cam", typeof(Camera));
         var pc = new GameObject("P", typeof(Rigidbody), typeof(SphereCollider), typeof(Animator), typeof(PlayerController)).GetComponent<PlayerController>();
         foreach (var (f, o) in new (string, object)[] { ("Animator", pc.GetComponent<Animator>()), ("VisualRoot", pc.transform), ("GroundProbeRotator", pc.transform) })
-            typeof(PlayerController).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pc, o);
+            Set(pc, f, o);
         Assert.Equal((true, true), (m.ShowMissions.GetTypedValue(), m.ShowCursor.GetTypedValue()));
         Input.SetButton("ToggleMissions", true);
         StandInEngine.RunFrame();

@@ -9,14 +9,7 @@ using static SoundKit;
 
 public class GameplayTests : SceneTest
 {
-    static T Set<T>(T o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-        return o;
-    }
-
-    static UnityEvent Ev(object o, string field)
-        => (UnityEvent)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+    static UnityEvent Ev(object o, string field) => (UnityEvent)Get(o, field);
 
     static void Near(Vector3 e, Vector3 a) => Assert.True((e - a).magnitude < 1e-3f, $"{e} vs {a}");
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.AI;
@@ -10,12 +9,6 @@ using AS = PlayerDetector.AlertState;
 public class NpcTests : SceneTest
 {
     static readonly Color Green = new Color(0f, 1f, 0f, 0.1f), Yellow = new Color(1f, 1f, 0f, 0.1f), Red = new Color(1f, 0f, 0f, 0.1f);
-
-    static T Set<T>(T o, string f, object v)
-    {
-        o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, v);
-        return o;
-    }
 
     static PlayerController Player(Vector3 at)
     {

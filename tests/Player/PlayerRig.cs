@@ -1,15 +1,7 @@
-using System.Reflection;
 using UnityEngine;
 
 static class PlayerRig
 {
-    public static void Set(object o, params (string f, object v)[] fields)
-    {
-        foreach (var (f, v) in fields) { Field(o, f).SetValue(o, v); }
-    }
-
-    public static object Get(object o, string f) => Field(o, f).GetValue(o);
-    static FieldInfo Field(object o, string f) => o.GetType().GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
     public static Transform Node(string name, Transform parent, Vector3 local = default)
     {
@@ -51,7 +43,7 @@ static class PlayerRig
         var p = go.AddComponent<PlayerController>();
         Transform t = go.transform, ground = Node("GroundRot", t), lip = Node("LipRot", t), lipProbe = Node("Lip", lip);
         lipProbe.localRotation = Quaternion.Euler(-90f, 0f, 0f);
-        Set(p, ("Animator", go.AddComponent<Animator>()), ("GroundProbes", new[] { Node("Ground", ground) }), ("GroundProbeRotator", ground),
+        SceneTest.Set(p, ("Animator", go.AddComponent<Animator>()), ("GroundProbes", new[] { Node("Ground", ground) }), ("GroundProbeRotator", ground),
             ("LipProbes", new[] { lipProbe }), ("LipProbeRotator", lip), ("DetectCliffProbesRotator", Node("CliffRot", t)),
             ("VisualRoot", new GameObject("Visual").transform), ("ClimableLayerMask", (LayerMask)~0), ("MoveSpeed", 4f), ("Gravity", 10f),
             ("SurfaceAlignSpeed", 10f), ("GroundProbeDistance", 1.5f), ("LipProbeDistance", 1.5f), ("FloorStickGravity", 5f),
