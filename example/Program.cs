@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Ixrero.Audio;
 using UnityEngine;
 using VeltaTix;
@@ -24,6 +25,11 @@ static class Program
     {
         Debug.PrintToConsole = false;
         StandInEngine.NewScene();
+        // Only what is logged as an error or an exception is printed: a good run prints none.
+        Application.logMessageReceived += (message, stack, type) =>
+        {
+            if (type == LogType.Error || type == LogType.Exception) { Console.WriteLine($"[{type}] {message}\n{stack}"); }
+        };
 
         // Objects of one scene are all in place before the scene starts: build under an inactive root.
         var scene = new GameObject("Scene");
@@ -74,6 +80,21 @@ static class Program
         };
         npc.AddComponent<NavMeshController>().patrolPath = path;
         npc.AddComponent<NPCController>();
+
+        // The player, out of the NPC's sight, and the main camera, as the scene holds them.
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.transform.SetParent(scene.transform);
+        camera.AddComponent<Camera>();
+        var player = new GameObject("Player");
+        player.transform.SetParent(scene.transform);
+        player.transform.position = new Vector3(-10f, 0.5f, -10f);
+        player.AddComponent<Rigidbody>().useGravity = false;
+        player.AddComponent<SphereCollider>();
+        var controller = player.AddComponent<PlayerController>();
+        foreach (var (field, value) in new (string, object)[] { ("Animator", player.AddComponent<Animator>()), ("VisualRoot", player.transform), ("GroundProbeRotator", player.transform) })
+        {
+            typeof(PlayerController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, value); // as the inspector sets it
+        }
 
         scene.SetActive(true);
 

@@ -1,17 +1,25 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts in a fresh, empty scene of the stand-in engine.</summary>
-public abstract class SceneTest
+/// <summary>Each test starts in a fresh, empty scene of the stand-in engine, and fails when an exception is
+/// logged that it does not expect (a test that expects some takes them out of LoggedExceptions).</summary>
+public abstract class SceneTest : IDisposable
 {
+    protected readonly List<string> LoggedExceptions = new List<string>();
+
     protected SceneTest()
     {
         Debug.PrintToConsole = false;
         StandInEngine.NewScene();
+        Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) { LoggedExceptions.Add(message + "\n" + stack); } };
     }
+
+    public void Dispose() => Assert.True(LoggedExceptions.Count == 0, "Exceptions logged: " + string.Join("\n", LoggedExceptions));
 
     /// <summary>Sets serialized fields, as the inspector would.</summary>
     internal static T Set<T>(T o, string field, object value)

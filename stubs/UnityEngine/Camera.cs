@@ -1,5 +1,5 @@
 // Stand-in for Unity's Camera, Renderer, MeshRenderer, Material and Gizmos, written from the project's
-// callers: Camera.main is the first enabled camera on an active object, each renderer has its own
+// callers: Camera.main is the first enabled camera tagged "MainCamera" on an active object, each renderer has its own
 // material, and each Gizmos draw is recorded with the colour and matrix of the moment.
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
     }
 
     public class Material : Object

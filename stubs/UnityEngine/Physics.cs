@@ -1,7 +1,8 @@
 // Stand-in for Unity's Physics (Raycast, Linecast, OverlapSphere, gravity), LayerMask, RaycastHit,
 // Collision and ContactPoint, written from the project's callers. Its step, run each frame, moves the
 // dynamic bodies, pushes them out of solid colliders they touch (taking their speed into the contact),
-// and sends OnCollisionEnter on first touch and OnTriggerEnter/Exit as trigger overlaps start and stop.
+// and sends OnCollisionEnter on first touch and OnTriggerEnter/Exit as trigger overlaps start and stop,
+// only between two colliders of which at least one has a Rigidbody.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -176,6 +177,7 @@ namespace UnityEngine
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (a.gameObject == b.gameObject || (ra != null && ra == rb)) { continue; }
                     bool da = ra != null && ra.IsDynamic, db = rb != null && rb.IsDynamic;
+                    if (ra == null && rb == null) { continue; } // as in Unity: no messages without a Rigidbody
                     if (a.isTrigger || b.isTrigger)
                     {
                         if (Contact(a, b, out _) <= 0f) { continue; }

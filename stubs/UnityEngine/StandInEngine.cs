@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop (stand-in only, no Unity counterpart): it keeps the scene's
-// objects, sends the messages by name, runs frames (physics step, Start, Update, coroutines, Invoke
+// objects, sends the messages by name, runs frames (Start, physics step, Update, coroutines, Invoke
 // timers, LateUpdate, end of frame with pending destroys) and resets to a fresh empty scene.
 using System;
 using System.Collections;
@@ -259,15 +259,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs one frame of FrameTime seconds.</summary>
-        public static void RunFrame()
+        private static void StartNew()
         {
-            Time.deltaTime = FrameTime * Time.timeScale;
-            Time.frameCount++;
-
-            CallOnActive("FixedUpdate");
-            PhysicsStep?.Invoke();
-
             bool started;
             do
             {
@@ -282,6 +275,19 @@ namespace UnityEngine
                     }
                 }
             } while (started);
+        }
+
+        /// <summary>Runs one frame of FrameTime seconds.</summary>
+        public static void RunFrame()
+        {
+            Time.deltaTime = FrameTime * Time.timeScale;
+            Time.frameCount++;
+
+            // As in Unity, a new behaviour's Start comes before its first FixedUpdate and physics step.
+            StartNew();
+            CallOnActive("FixedUpdate");
+            PhysicsStep?.Invoke();
+            StartNew();
 
             CallOnActive("Update");
             foreach (Coroutine c in s_coroutines.ToArray())

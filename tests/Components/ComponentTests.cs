@@ -34,6 +34,7 @@ public class ComponentTests : SceneTest
         controls.Highlight = false;
         Assert.True(controls.Strikethrough && !controls.Bold && !controls.Underline && !controls.Highlight);
         controls.Strikethrough = false;
+        controls.Bold = false;
         Assert.Equal(FontStyles.Normal, text.fontStyle);
     }
 

@@ -63,6 +63,7 @@ public class LogFileTests : SceneTest
         for (int i = 0; i < 12; i++) { Debug.LogAssertion("check " + i); }
         var lines = LogFile.GetLogStringArray();
         Assert.Single(lines, l => l.EndsWith("[ERROR] Exception - InvalidOperationException: boom"));
+        Assert.Equal(2, LoggedExceptions.RemoveAll(e => e.StartsWith("InvalidOperationException: boom")));
         Assert.Equal(Enumerable.Range(0, 9).Select(i => "Assert - check " + i), lines.Where(l => l.Contains("Assert - ")).Select(l => l.Substring(l.IndexOf("Assert"))));
     }
 }

@@ -29,6 +29,7 @@ public class GameplayTests : SceneTest
         Assert.True(vol.GetComponent<BoxCollider>().isTrigger);
         Vector3 away = new Vector3(5f, 0f, 0f);
         GameObject a = Ball(away), b = Ball(away), other = Ball(Vector3.zero);
+        foreach (var go in new[] { a, b, other }) { go.AddComponent<Rigidbody>().isKinematic = true; } // no trigger messages without a body
         Set(t, "Objects", new[] { a, b });
         var log = new List<string>();
         foreach (var e in new[] { "OnObjectEnter", "OnObjectLeave", "OnAllObjectsContained", "OnAllObjectsVacated" })
@@ -129,7 +130,7 @@ public class GameplayTests : SceneTest
     [Fact]
     public void BillboardGameObject_FacesAwayFromTheMainCamera_ByItsAxes()
     {
-        var cam = new GameObject("Camera").AddComponent<Camera>();
+        var cam = PlayerRig.MainCamera("Camera");
         cam.transform.position = new Vector3(3f, 5f, -10f);
         cam.transform.rotation = Quaternion.Euler(30f, 40f, 0f);
         Transform Bill(string flag)

@@ -12,11 +12,12 @@ public class NpcTests : SceneTest
 
     static PlayerController Player(Vector3 at)
     {
+        PlayerRig.MainCamera("Camera");
         var go = new GameObject("Player");
         go.transform.position = at;
         go.AddComponent<Rigidbody>().useGravity = false;
         go.AddComponent<SphereCollider>();
-        return go.AddComponent<PlayerController>();
+        return Set(go.AddComponent<PlayerController>(), ("Animator", go.AddComponent<Animator>()), ("VisualRoot", go.transform), ("GroundProbeRotator", go.transform));
     }
 
     static GameObject Child(GameObject parent, string name, float y = 0f)

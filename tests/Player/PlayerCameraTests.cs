@@ -18,7 +18,7 @@ public class PlayerCameraTests : SceneTest, IDisposable
     public void MouseTurnsAndPitchesWithinLimits_WallPullsIn_MainCopies_UnlockedStops()
     {
         Look(2f, false);
-        var main = new GameObject("Main").AddComponent<Camera>().transform;
+        var main = PlayerRig.MainCamera("Main").transform;
         var player = new GameObject("Player").transform;
         var pivot = Node("Pivot", player, Vector3.up);
         var c = Node("Rig", pivot, V(0, 0, -4)).gameObject.AddComponent<PlayerCameraController>();
@@ -58,7 +58,7 @@ public class PlayerCameraTests : SceneTest, IDisposable
     public void Alt1_OrbitsBehindAtVertOffset_PulledInFrontOfWalls()
     {
         Look(1f, false);
-        var main = new GameObject("Main").AddComponent<Camera>().transform;
+        var main = PlayerRig.MainCamera("Main").transform;
         var player = new GameObject("Player").transform;
         var c = Node("Orbit", Node("Pivot", player), V(0, 0, -4)).gameObject.AddComponent<PlayerCameraControllerAlt1>();
         Set(c, ("Player", player), ("MinDist", 0.5f), ("CameraSphereRadius", 0.3f));

@@ -33,10 +33,12 @@ static class PlayerRig
         Input.SetMouseButton(button, false);
     }
 
+    public static Camera MainCamera(string name) => new GameObject(name) { tag = "MainCamera" }.AddComponent<Camera>();
+
     // What the player prefab wires, and a main camera.
     public static PlayerController Player()
     {
-        new GameObject("Camera").AddComponent<Camera>();
+        MainCamera("Camera");
         var go = new GameObject("Player");
         go.AddComponent<Rigidbody>().useGravity = false;
         go.AddComponent<SphereCollider>();

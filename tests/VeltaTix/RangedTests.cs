@@ -1,10 +1,17 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using VeltaTix;
 using Xunit;
 
 public class RangedTests : SceneTest
 {
+    static void Spread(IEnumerable<float> draws, float min, float max)
+    {
+        Assert.Contains(draws, v => v < min + (max - min) / 4f);
+        Assert.Contains(draws, v => v > max - (max - min) / 4f);
+    }
+
     [Fact]
     public void RangedFloat_DrawsInRange_Maps_And_OrdersReversedBounds()
     {
@@ -12,11 +19,16 @@ public class RangedTests : SceneTest
         Assert.Equal(10f, range.m_min);
         Assert.Equal(20f, range.m_max);
         var generator = new System.Random(3);
+        var draws = new List<float>();
         for (int i = 0; i < 200; i++)
         {
-            Assert.True(range.IsValueInRange(range.GetRandomValue()));
-            Assert.True(range.IsValueInRange(range.GetRandomValue(generator)));
+            draws.Add(range.GetRandomValue());
+            draws.Add(range.GetRandomValue(generator));
+            Assert.True(range.IsValueInRange(draws[^2]) && range.IsValueInRange(draws[^1]));
         }
+        // Both ways spread over the range: each gives draws in its low and its high quarter.
+        Spread(draws.Where((v, i) => i % 2 == 0), 10f, 20f);
+        Spread(draws.Where((v, i) => i % 2 == 1), 10f, 20f);
         Assert.Equal(10f, range.GetRange());
         Assert.Equal(15f, range.GetLerp(0.5f));
         Assert.Equal(30f, range.GetLerp(2f));
@@ -48,19 +60,27 @@ public class RangedTests : SceneTest
         var box2 = new RangedVector2(new Vector2(0f, -1f), new Vector2(2f, 1f));
         var box3 = new RangedVector3(new Vector3(0f, 0f, 10f), new Vector3(1f, 2f, 20f));
         var generator = new System.Random(1);
+        var draws2 = new List<Vector2>[] { new(), new() };
+        var draws3 = new List<Vector3>[] { new(), new() };
         for (int i = 0; i < 100; i++)
         {
-            foreach (Vector2 v in new[] { box2.GetRandomValue(), box2.GetRandomValue(generator) })
-            {
-                Assert.InRange(v.x, 0f, 2f);
-                Assert.InRange(v.y, -1f, 1f);
-            }
-            foreach (Vector3 v in new[] { box3.GetRandomValue(), box3.GetRandomValue(generator) })
-            {
-                Assert.InRange(v.x, 0f, 1f);
-                Assert.InRange(v.y, 0f, 2f);
-                Assert.InRange(v.z, 10f, 20f);
-            }
+            draws2[0].Add(box2.GetRandomValue());
+            draws2[1].Add(box2.GetRandomValue(generator));
+            draws3[0].Add(box3.GetRandomValue());
+            draws3[1].Add(box3.GetRandomValue(generator));
+        }
+        foreach (var d in draws2)
+        {
+            Assert.All(d, v => { Assert.InRange(v.x, 0f, 2f); Assert.InRange(v.y, -1f, 1f); });
+            Spread(d.Select(v => v.x), 0f, 2f);
+            Spread(d.Select(v => v.y), -1f, 1f);
+        }
+        foreach (var d in draws3)
+        {
+            Assert.All(d, v => { Assert.InRange(v.x, 0f, 1f); Assert.InRange(v.y, 0f, 2f); Assert.InRange(v.z, 10f, 20f); });
+            Spread(d.Select(v => v.x), 0f, 1f);
+            Spread(d.Select(v => v.y), 0f, 2f);
+            Spread(d.Select(v => v.z), 10f, 20f);
         }
         Assert.Equal(new Vector2(2f, 2f), box2.GetRange());
         Assert.Equal(new Vector2(1f, 0f), box2.GetLerp(0.5f));
