@@ -19,9 +19,10 @@ public class NavMeshController : MonoBehaviour
     /// </summary>
     public bool AtDestination => Vector3.Distance(targetPosition, transform.position) <= stoppingDistance;
     /// <summary>
-    /// True with no patrol path at all, and true for a path of one waypoint once it is reached.
+    /// False while heading for a custom target (alerted). Otherwise true with no patrol path at
+    /// all, and true for a path of one waypoint once it is reached.
     /// </summary>
-    public bool IsWaiting => !patrolPath || (patrolPath.TimeUntilFinishedWaiting > 0.0f || (patrolPath.Waypoints.Count <= 1 && AtDestination));
+    public bool IsWaiting => !usingCustomTargetPosition && (!patrolPath || (patrolPath.TimeUntilFinishedWaiting > 0.0f || (patrolPath.Waypoints.Count <= 1 && AtDestination)));
     void Awake()
     {
         SetAgentProperties();
@@ -61,6 +62,7 @@ public class NavMeshController : MonoBehaviour
         if (UnityEngine.AI.NavMesh.SamplePosition(pos, out var navMeshHit, 1.0f, UnityEngine.AI.NavMesh.AllAreas))
         {
             targetPosition = navMeshHit.position;
+            usingCustomTargetPosition = customPosition;
             agent.SetDestination(targetPosition);
         }
         else if (!customPosition)

@@ -163,6 +163,7 @@ public class NpcTests : SceneTest
         Assert.Equal(Yellow, cone.material.color);
         StandInEngine.RunSeconds(0.3f);
         Assert.Equal(Red, cone.material.color);
+        Assert.Equal(2f, Anim(npc).GetFloat("Forward"), 3);
         for (int i = 0; i < 200 && p.transform.position.z > -10f; i++) { StandInEngine.RunFrame(); }
         Near(Vector3.zero, npc.transform.position, 1e-4f);
         StandInEngine.RunSeconds(2f);
@@ -172,12 +173,18 @@ public class NpcTests : SceneTest
 
         var fleer = Npc(new Vector3(40f, 0f, 0f), prefab);
         Set(fleer, "alertBehaviour", NPCController.AlertBehaviour.Flee);
+        var path = fleer.gameObject.AddComponent<PatrolPath>();
+        path.Waypoints.Add(new PatrolPath.Waypoint { Position = new Vector3(40f, 0f, 0f), Rotation = Quaternion.Euler(0f, 90f, 0f), WaitTime = 3f });
+        fleer.GetComponent<NavMeshController>().patrolPath = path;
+        StandInEngine.RunFrame();
         fleer.ForceAlert();
         Assert.Equal(AS.Alert, fleer.PlayerDetector.CurrentAlertState);
         StandInEngine.RunFrames(3);
         Vector3 dest = fleer.GetComponent<NavMeshAgent>().destination;
         Assert.True(dest.y == 0f && dest.magnitude <= 25f, dest.ToString());
         Near((dest - new Vector3(40f, 0f, 0f)).normalized * 0.24f, fleer.transform.position - new Vector3(40f, 0f, 0f));
+        StandInEngine.RunFrames(30);
+        Assert.True(Anim(fleer).GetFloat("Forward") > 1.99f);
     }
 
     static void Shoot(GameObject go, float x, float z, Vector3 v, float mass = 1f)
