@@ -38,6 +38,7 @@ namespace Ixrero.Audio
         private Coroutine m_fadeInRoutine;
         private Coroutine m_fadeOutRoutine;
         private Coroutine m_endTrackRoutine;
+        private float m_secondsToWait;
 
         public static MusicPlayer Instance
         {
@@ -106,13 +107,19 @@ namespace Ixrero.Audio
         /// </summary>
         public bool Play(MusicCue cue, float fadeInTime, float fadeOutTime, bool crossfade, PlayBehaviour behaviour = PlayBehaviour.ReplacePlaylist)
         {
+            // The added cue is played by its position; the playlist carries on from it.
+            var index = -1;
             switch (behaviour)
             {
                 case PlayBehaviour.AddToPlaylistStart:
                     m_playlist.m_tracks.Insert(0, cue);
+                    index = 0;
+                    m_playlist.AddToTrackOrder(index);
                     break;
                 case PlayBehaviour.AddToPlaylistEnd:
                     m_playlist.m_tracks.Add(cue);
+                    index = m_playlist.m_tracks.Count - 1;
+                    m_playlist.AddToTrackOrder(index);
                     break;
                 case PlayBehaviour.ReplacePlaylist:
                     m_playlist.m_tracks.Clear();
@@ -134,7 +141,7 @@ namespace Ixrero.Audio
             {
                 return true;
             }
-            if (!SetupNextTrack())
+            if (!SetupNextTrack(index))
             {
                 return false;
             }
@@ -194,8 +201,10 @@ namespace Ixrero.Audio
         public void StopPlayback(float fadeOutTime)
         {
             StopFading();
-            // Fades only the current source; the other may already be silent.
+            // Fades out both sources, so the outgoing track of a crossfade stops too; the other
+            // may already be silent.
             m_fadeOutRoutine = StartCoroutine(AudioUtils.FadeOut(m_source, fadeOutTime));
+            m_crossfadeCoroutine = StartCoroutine(AudioUtils.FadeOut(m_fadingOutSource, fadeOutTime));
         }
 
         private AudioSource CreateAudioSource()
@@ -213,8 +222,8 @@ namespace Ixrero.Audio
         //Preps the next SoundcCue to be played, but doesn't play it
         private bool SetupNextTrack(int index = -1, bool isNewPlaylist = false)
         {
-            // Rejects out-of-range indexes before the sources are swapped; a null track found
-            // below returns after the swap.
+            // Rejects out-of-range indexes, and a null track found below, before the sources are
+            // swapped, so the last track stays the current one.
             if (index >= m_playlist.m_tracks.Count)
             {
                 return false;
@@ -235,17 +244,17 @@ namespace Ixrero.Audio
                 lastPlayedTime = m_source.time;
             }
 
-            // The outgoing track becomes the fading-out source, and the old fading-out source is
-            // reused for the new track.
-            var temp = m_fadingOutSource;
-            m_fadingOutSource = m_source;
-            m_source = temp;
-
             var trackToPlay = m_playlist.GetClip(index);
             if (trackToPlay == null)
             {
                 return false;
             }
+
+            // The outgoing track becomes the fading-out source, and the old fading-out source is
+            // reused for the new track.
+            var temp = m_fadingOutSource;
+            m_fadingOutSource = m_source;
+            m_source = temp;
 
             m_source.clip = trackToPlay.m_audioClip;
             m_source.volume = trackToPlay.m_volume;
@@ -309,18 +318,18 @@ namespace Ixrero.Audio
 
         private IEnumerator EndSongCrossFade(float delay, float fadeInTime, float fadeOutTime, bool crossfade)
         {
-            var secondsToWait = delay;
-            while (secondsToWait > 0f)
+            m_secondsToWait = delay;
+            while (m_secondsToWait > 0f)
             {
                 // Time spent paused or stopped does not count, so the change stays lined up with
                 // the audio.
-                secondsToWait -= IsPlaying ? Time.deltaTime : 0f;
+                m_secondsToWait -= IsPlaying ? Time.deltaTime : 0f;
                 yield return null;
             }
             // Moves on by loop type; with LoopType.None past the end the last track only fades out.
             if (!SetupNextTrack())
             {
-                m_fadeOutRoutine = StartCoroutine(AudioUtils.FadeOut(m_fadingOutSource, fadeOutTime));
+                m_fadeOutRoutine = StartCoroutine(AudioUtils.FadeOut(m_source, fadeOutTime));
                 yield break;
             }
             StartCrossfade(fadeInTime, fadeOutTime, crossfade); //Start the next clip playing and fade in
@@ -401,7 +410,11 @@ namespace Ixrero.Audio
 
         public void SetCurrentPlaybackTime(float time)
         {
+            // The end-of-track wait moves by the time skipped, so the next track still starts at
+            // the clip end less the fade-out.
+            m_secondsToWait += m_source.time;
             m_source.time = time;
+            m_secondsToWait -= m_source.time;
         }
 
         public bool IsPlayingSameTracks(MusicPlaylist playlist)

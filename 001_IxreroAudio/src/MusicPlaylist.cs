@@ -95,6 +95,23 @@ namespace Ixrero.Audio
             m_order = shuffledIndexes;
         }
 
+        //A track just added to m_tracks at index takes the same position in a shuffled play order
+        public void AddToTrackOrder(int index)
+        {
+            if (m_playOrder != PlayOrder.Shuffled)
+            {
+                return;
+            }
+            for (var i = 0; i < m_order.Count; ++i)
+            {
+                if (m_order[i] >= index)
+                {
+                    m_order[i]++;
+                }
+            }
+            m_order.Insert(index, index);
+        }
+
         //Goes to specified clip (or next in playlist if -1), checks loop type to work out next clip region
         public MusicCue GetClip(int index = -1)
         {

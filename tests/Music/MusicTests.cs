@@ -82,6 +82,16 @@ public class MusicTests : SceneTest
         Assert.True(p.Play(Cue("c"), 0f, 0f, true));
         Assert.True(p.Play(Cue("d"), 0f, 0f, true, PB.AddToPlaylistEnd));
         Assert.Equal("d", Now(p));
+
+        var shuffled = List(LT.LoopPlaylist, 0.5f, Cue("s", 2f), Cue("t", 2f));
+        shuffled.m_playOrder = MusicPlaylist.PlayOrder.Shuffled;
+        p.Play(shuffled, 0f, 0f, true);
+        Assert.True(p.Play(Cue("x", 2f), 0.5f, 0.5f, true, PB.AddToPlaylistStart));
+        Assert.Equal("x", Now(p));
+        Assert.True(p.Play(Cue("y", 2f), 0.5f, 0.5f, true, PB.AddToPlaylistEnd));
+        Assert.Equal("y", Now(p));
+        StandInEngine.RunSeconds(2f);
+        Assert.Equal("x", Now(p));
     }
 
     [Fact]
@@ -118,6 +128,9 @@ public class MusicTests : SceneTest
         Assert.Equal("a", Now(p));
         StandInEngine.RunSeconds(0.2f);
         Assert.Equal(new[] { "a", "b" }, Playing(p));
+        StandInEngine.RunSeconds(0.8f);
+        Assert.Equal("b", Now(p));
+        Assert.InRange(p.CurrentMusicSource.volume, 0.1f, 0.9f);
         StandInEngine.RunSeconds(1.5f);
         Assert.Empty(Playing(p));
         Assert.False(p.IsPlaying);
@@ -172,11 +185,26 @@ public class MusicTests : SceneTest
         Assert.False(p.IsPlayingSameTracks(List(LT.None, 0f, a)));
         p.SetCurrentPlaybackTime(0.5f);
         Assert.Equal(0.5f, p.CurrentMusicSource.time);
+        StandInEngine.RunSeconds(0.3f);
+        Assert.Equal("a", Now(p));
         p.StopPlayback(0.5f);
         StandInEngine.RunSeconds(0.3f);
         Assert.InRange(p.CurrentMusicSource.volume, 0.3f, 0.6f);
         StandInEngine.RunSeconds(0.3f);
         Assert.False(p.IsPlaying);
+
+        var list = List(LT.LoopPlaylist, 0.5f, Cue("c", 6f), Cue("d", 6f));
+        p.Play(list, 0f, 0f, true);
+        p.SetCurrentPlaybackTime(4f);
+        StandInEngine.RunSeconds(2.1f);
+        Assert.Equal(new[] { "d" }, Playing(p));
+        Assert.False(p.Play(List(LT.None, 0f), 0f, 0f, true));
+        Assert.True(p.IsPlaying);
+        p.Play(list, 0.5f, 0.5f, true);
+        StandInEngine.RunSeconds(0.1f);
+        p.StopPlayback(0.8f);
+        StandInEngine.RunSeconds(0.9f);
+        Assert.Empty(Playing(p));
     }
 
     [Fact]
