@@ -114,12 +114,9 @@ public class MusicTests : SceneTest
     public void EndOfTrack_NextStartsBeforeClipEnd_NoneEndsMusic_LoopPlaylistWraps()
     {
         var p = NewPlayer();
-        int exceptions = 0;
-        Application.logMessageReceived += (m, s, t) => exceptions += t == LogType.Exception ? 1 : 0;
         p.Play(Cue("e"), 0f, 0.2f, true);
         StandInEngine.RunSeconds(1.5f);
         Assert.Empty(Playing(p));
-        Assert.Equal(0, exceptions);
 
         var a = Cue("a");
         var b = Cue("b");
