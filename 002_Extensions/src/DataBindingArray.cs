@@ -127,7 +127,7 @@ public class DataBindingArray : MonoBehaviour
 		bool updateRequired = false;
 		for (int objectIndex = 0; objectIndex < m_instantiatedObjects.Length; ++objectIndex)
 		{
-			int sourceIndex = GetIndexFromSource(objectIndex);
+			int sourceIndex = m_childIndexOverride >= 0 ? m_childIndexOverride : GetIndexFromSource(m_reverseOrder ? m_instantiatedObjects.Length - 1 - objectIndex : objectIndex);
 			string currentSubType = GetSubTypeAtIndex(sourceIndex);
 			string cachedSubType = m_cachedSubTypes[objectIndex];
 			// A type change between types that share a prefab does not rebuild. Any other change
@@ -320,7 +320,7 @@ public class DataBindingArray : MonoBehaviour
 		Array sourceArray = (Array)m_sourceValue.GetValue();
 
 		// With an override, every item under this array reads the single entry at the override
-		// index. SetIndex still receives the index of slot 0.
+		// index.
 		if (m_childIndexOverride >= 0)
 		{
 			if (m_childIndexOverride >= sourceArray.Length)
@@ -370,7 +370,7 @@ public class DataBindingArray : MonoBehaviour
 
 	private void InstantiateObject(int objectIndex)
 	{
-		int sourceIndex = GetIndexFromSource(objectIndex);
+		int sourceIndex = m_childIndexOverride >= 0 ? m_childIndexOverride : GetIndexFromSource(m_reverseOrder ? m_instantiatedObjects.Length - 1 - objectIndex : objectIndex);
 
 		string subType = GetSubTypeAtIndex(sourceIndex);
 		DataBindingArrayChild prefabToUse = GetPrefabForSubType(subType);
@@ -390,7 +390,8 @@ public class DataBindingArray : MonoBehaviour
 			m_instantiatedObjects[objectIndex].name = this.m_itemPrefab.name + (objectIndex).ToString();
 		}
 
-		// Receives the source index after index-source mapping, not the slot number.
+		// Receives the index of the entry this slot shows (the override index, or the slot after
+		// reverse order and index-source mapping), not the slot number.
 		m_instantiatedObjects[objectIndex].SetIndex(sourceIndex);
 	}
 

@@ -13,14 +13,17 @@ public class DataBindingTests : SceneTest
         public DataValue<IndexDataSource[]> Order = new DataValue<IndexDataSource[]>();
         public DataValue<int> Num = new DataValue<int>();
         public DataValue<string> Word = new DataValue<string>();
+        public DataValue<Src[]> Subs = new DataValue<Src[]>();
     }
     public class LateSrc : DataSource<LateSrc> { public DataValue<int> Num = new DataValue<int>(); }
     public class BindTarget : MonoBehaviour { public string m_text; public bool m_on; public float Size { get; set; } }
+    public class Row : DataBindingArrayChild { public int m_index; public override void SetIndex(int index) => m_index = index; }
 
     static Item Named(Item i, string n) { i.Name.SetValue(n); return i; }
     static Item[] Items(params string[] n) => n.Select(s => Named(new Item(), s)).ToArray();
     static IndexDataSource Idx(int i) { var x = new IndexDataSource(); x.Index.SetValue(i); return x; }
     static string Names(Component c) => string.Join(",", c.GetComponentsInChildren<BindTarget>().Select(t => t.m_text));
+    static string Indices(Component c) => string.Join(",", c.GetComponentsInChildren<Row>().Select(r => r.m_index));
 
     static DataBinding Bind(GameObject go, string prop, string path)
     {
@@ -38,7 +41,7 @@ public class DataBindingTests : SceneTest
         row.transform.SetParent(holder.transform);
         row.AddComponent<BindTarget>();
         Bind(row, "BindTarget/m_text", "^/Name");
-        var c = row.AddComponent<DataBindingArrayChild>();
+        var c = row.AddComponent<Row>();
         c.m_dataPath = "Src/Items";
         return c;
     }
@@ -127,10 +130,10 @@ public class DataBindingTests : SceneTest
         a.m_reverseOrder = true;
         a.UpdateDataBinding();
         StandInEngine.RunFrames(2);
-        Assert.Equal("e,d,c", Names(a));
+        Assert.Equal(("e,d,c", "2,1,0"), (Names(a), Indices(a)));
         a.m_childIndexOverride = 1;
         StandInEngine.RunFrames(2);
-        Assert.Equal("d", Names(a));
+        Assert.Equal(("d", "1"), (Names(a), Indices(a)));
 
         a.m_childIndexOverride = -1;
         a.m_reverseOrder = false;
@@ -168,26 +171,59 @@ public class DataBindingTests : SceneTest
         items[1] = Named(new Gem(), "g");
         StandInEngine.RunFrames(3);
         Assert.Equal(("a,g,c", "Gem(Clone)"), (Names(a), a.transform.GetChild(1).name));
+        items[0] = Named(new Gem(), "h");
+        a.m_reverseOrder = true;
+        a.UpdateDataBinding();
+        StandInEngine.RunFrames(8);
+        // done also counts rebuilds: a cached type read from the wrong entry rebuilds every few frames
+        Assert.Equal(("c,g,h", "Row(Clone)", "Gem(Clone)", 2), (Names(a), a.transform.GetChild(0).name, a.transform.GetChild(2).name, done));
+        a.m_childIndexOverride = 2;
+        StandInEngine.RunFrames(8);
+        Assert.Equal(("c", "Row(Clone)", 3), (Names(a), a.transform.GetChild(0).name, done));
     }
 
     [Fact]
     public void DataBindingArrayEntry_GivesTheObjectsUnderItOneEntry()
     {
+        Src.Instance.Items.SetValue(null);
+        BindTarget Entry(string path)
+        {
+            var root = new GameObject("Entry");
+            root.SetActive(false);
+            var e = root.AddComponent<DataBindingArrayEntry>();
+            e.m_dataPath = path;
+            e.m_index = 1;
+            var child = new GameObject("C");
+            child.transform.SetParent(root.transform);
+            var t = child.AddComponent<BindTarget>();
+            Bind(child, "BindTarget/m_text", "^/Name");
+            root.SetActive(true);
+            return t;
+        }
+        var t = Entry("Src/Items");
+        var list = List(Template("Row"));
+        list.m_itemPrefab.m_dataPath = "^/Subs/Items";
+        list.transform.SetParent(Entry("LateItems/Subs").transform.parent);
+        list.gameObject.SetActive(true);
         Item[] items = Items("p", "q");
         Src.Instance.Items.SetValue(items);
-        var root = new GameObject("Entry");
-        root.SetActive(false);
-        var e = root.AddComponent<DataBindingArrayEntry>();
-        e.m_dataPath = "Src/Items";
-        e.m_index = 1;
-        var child = new GameObject("C");
-        child.transform.SetParent(root.transform);
-        var t = child.AddComponent<BindTarget>();
-        Bind(child, "BindTarget/m_text", "^/Name");
-        root.SetActive(true);
         Assert.Equal("q", t.m_text);
         items[1].Name.SetValue("r");
         Assert.Equal("r", t.m_text);
+        Src.Instance.Items.SetValue(Items("s", "u"));
+        Assert.Equal("u", t.m_text);
+
+        var src = new Src();
+        var sub = new Src();
+        sub.Items.SetValue(Items("v", "w"));
+        src.Subs.SetValue(new[] { null, sub });
+        IDataSource.Register("LateItems", src);
+        StandInEngine.RunFrame();
+        Assert.Equal("v,w", Names(list));
+        src.Items.SetValue(Items("x"));
+        src.Subs.SetValue(new[] { null, src });
+        StandInEngine.RunFrames(2);
+        Assert.Equal("x", Names(list));
     }
 
     [Fact]
