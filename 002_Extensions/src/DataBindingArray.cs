@@ -127,7 +127,7 @@ public class DataBindingArray : MonoBehaviour
 		bool updateRequired = false;
 		for (int objectIndex = 0; objectIndex < m_instantiatedObjects.Length; ++objectIndex)
 		{
-			int sourceIndex = m_childIndexOverride >= 0 ? m_childIndexOverride : GetIndexFromSource(m_reverseOrder ? m_instantiatedObjects.Length - 1 - objectIndex : objectIndex);
+			int sourceIndex = GetEntryIndex(objectIndex);
 			string currentSubType = GetSubTypeAtIndex(sourceIndex);
 			string cachedSubType = m_cachedSubTypes[objectIndex];
 			// A type change between types that share a prefab does not rebuild. Any other change
@@ -211,6 +211,13 @@ public class DataBindingArray : MonoBehaviour
 		// Children are built in Update, not here, so staggering applies to every rebuild.
 		m_needsToInstantiate = true;
 		m_numObjectsInstantiated = 0;
+	}
+
+	// The entry that slot objectIndex shows, as GetDataSourceForItem reads it: the override index, or
+	// the slot after reverse order and index-source mapping.
+	private int GetEntryIndex(int objectIndex)
+	{
+		return m_childIndexOverride >= 0 ? m_childIndexOverride : GetIndexFromSource(m_reverseOrder ? m_instantiatedObjects.Length - 1 - objectIndex : objectIndex);
 	}
 
 	private int GetIndexFromSource(int originalIndex)
@@ -370,7 +377,7 @@ public class DataBindingArray : MonoBehaviour
 
 	private void InstantiateObject(int objectIndex)
 	{
-		int sourceIndex = m_childIndexOverride >= 0 ? m_childIndexOverride : GetIndexFromSource(m_reverseOrder ? m_instantiatedObjects.Length - 1 - objectIndex : objectIndex);
+		int sourceIndex = GetEntryIndex(objectIndex);
 
 		string subType = GetSubTypeAtIndex(sourceIndex);
 		DataBindingArrayChild prefabToUse = GetPrefabForSubType(subType);
