@@ -233,10 +233,7 @@ public class DataBindingTests : SceneTest
         m.ShowMissions.SetValue(false);
         m.ShowCursor.SetValue(false);
         var report = new GameObject("Report").AddComponent<UserReportingScript>();
-        PlayerRig.MainCamera("Cam");
-        var pc = new GameObject("P", typeof(Rigidbody), typeof(SphereCollider), typeof(Animator), typeof(PlayerController)).GetComponent<PlayerController>();
-        foreach (var (f, o) in new (string, object)[] { ("Animator", pc.GetComponent<Animator>()), ("VisualRoot", pc.transform), ("GroundProbeRotator", pc.transform) })
-            Set(pc, f, o);
+        PlayerRig.BarePlayer(Vector3.zero);
         Assert.Equal((true, true), (m.ShowMissions.GetTypedValue(), m.ShowCursor.GetTypedValue()));
         Input.SetButton("ToggleMissions", true);
         StandInEngine.RunFrame();

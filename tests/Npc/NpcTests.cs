@@ -10,16 +10,6 @@ public class NpcTests : SceneTest
 {
     static readonly Color Green = new Color(0f, 1f, 0f, 0.1f), Yellow = new Color(1f, 1f, 0f, 0.1f), Red = new Color(1f, 0f, 0f, 0.1f);
 
-    static PlayerController Player(Vector3 at)
-    {
-        PlayerRig.MainCamera("Camera");
-        var go = new GameObject("Player");
-        go.transform.position = at;
-        go.AddComponent<Rigidbody>().useGravity = false;
-        go.AddComponent<SphereCollider>();
-        return Set(go.AddComponent<PlayerController>(), ("Animator", go.AddComponent<Animator>()), ("VisualRoot", go.transform), ("GroundProbeRotator", go.transform));
-    }
-
     static GameObject Child(GameObject parent, string name, float y = 0f)
     {
         var c = new GameObject(name);
@@ -63,7 +53,7 @@ public class NpcTests : SceneTest
     [Fact]
     public void Patrol_WalksWaitsTurnsAnimatesAndWraps_LooksAtSeenPlayer()
     {
-        var p = Player(new Vector3(0f, 0.5f, 4f));
+        var p = PlayerRig.BarePlayer(new Vector3(0f, 0.5f, 4f));
         var npc = Npc(Vector3.zero);
         Assert.Equal(new Vector3(0f, 1.6f, 0f), npc.PlayerDetector.transform.localPosition);
         var path = npc.gameObject.AddComponent<PatrolPath>();
@@ -92,7 +82,7 @@ public class NpcTests : SceneTest
     [Fact]
     public void Detector_SeesInConeOrAngles_UnlessBlocked_AndStepsThroughStates()
     {
-        var p = Player(Vector3.zero);
+        var p = PlayerRig.BarePlayer(Vector3.zero);
         var d = Set(new GameObject("Eye").AddComponent<PlayerDetector>(), "alertDuration", 0.2f);
         var log = new List<AS>();
         d.OnAlertStateChanged.AddListener(log.Add);
@@ -148,7 +138,7 @@ public class NpcTests : SceneTest
     [Fact]
     public void Alert_PursuerCatchesPlayerAndRespawns_FleerTargetsRandomPoint_ConeColoured()
     {
-        var p = Player(new Vector3(0f, 0.5f, 3f));
+        var p = PlayerRig.BarePlayer(new Vector3(0f, 0.5f, 3f));
         var cp = new GameObject("Checkpoint").AddComponent<Checkpoint>();
         cp.transform.position = new Vector3(0f, 0.5f, -20f);
         cp.MakeActive();
@@ -200,7 +190,7 @@ public class NpcTests : SceneTest
     [Fact]
     public void CollisionForce_ThresholdsIgnorePlayerAndCalculation_NpcPlaysHitAndReacts()
     {
-        var p = Player(Vector3.zero);
+        var p = PlayerRig.BarePlayer(Vector3.zero);
         ReactToCollisionForce r = null;
         (GameObject q, GameObject r) pop = default;
         var npc = Npc(Vector3.zero, go =>
@@ -236,7 +226,7 @@ public class NpcTests : SceneTest
     [Fact]
     public void SecurityCamera_SweepsInNormal_PausesOtherwise_ConeColoured_AlertRespawns()
     {
-        var p = Player(new Vector3(0f, 2f, -5f));
+        var p = PlayerRig.BarePlayer(new Vector3(0f, 2f, -5f));
         var cp = new GameObject("Checkpoint").AddComponent<Checkpoint>();
         cp.transform.position = new Vector3(0f, 2f, -20f);
         cp.MakeActive();

@@ -35,6 +35,17 @@ static class PlayerRig
 
     public static Camera MainCamera(string name) => new GameObject(name) { tag = "MainCamera" }.AddComponent<Camera>();
 
+    // A main camera and a player with only what its LateUpdate reads, for scenes where it does not walk.
+    public static PlayerController BarePlayer(Vector3 at)
+    {
+        MainCamera("Camera");
+        var go = new GameObject("Player");
+        go.transform.position = at;
+        go.AddComponent<Rigidbody>().useGravity = false;
+        go.AddComponent<SphereCollider>();
+        return SceneTest.Set(go.AddComponent<PlayerController>(), ("Animator", go.AddComponent<Animator>()), ("VisualRoot", go.transform), ("GroundProbeRotator", go.transform));
+    }
+
     // What the player prefab wires, and a main camera.
     public static PlayerController Player()
     {
