@@ -125,8 +125,9 @@ namespace Ixrero.Audio
                 return;
             }
 
-            // Throttle of 0 or less disables the instance limit.
-            if ((m_soundProperties.m_throttle > 0) && (m_playingInstances.Count >= m_soundProperties.m_throttle))
+            // Throttle of 0 or less disables the instance limit; finished instances are then
+            // dropped on every play.
+            if (m_playingInstances.Count >= m_soundProperties.m_throttle)
             {
                 //Drop instances that have finished playing
                 LinkedListNode<SoundPlaybackContext> node = m_playingInstances.First;
@@ -144,7 +145,7 @@ namespace Ixrero.Audio
 
                 // Still full after pruning finished instances: either drop this play or, with
                 // StopOldest, stop the first-added instance to make room.
-                if (m_playingInstances.Count >= m_soundProperties.m_throttle)
+                if ((m_soundProperties.m_throttle > 0) && (m_playingInstances.Count >= m_soundProperties.m_throttle))
                 {
                     if (m_soundProperties.m_throttleType != SoundProperties.ThrottleType.StopOldest)
                     {

@@ -13,8 +13,8 @@ namespace Ixrero.Audio
 
         protected override void Awake()
         {
-            // If no SingleAudioSource is on this object, playback falls back to the audio manager
-            // as provider.
+            // If no SingleAudioSource is on this object, or it is destroyed later, playback falls
+            // back to the audio manager as provider.
             m_audioSourceProvider = GetComponent<SingleAudioSource>();
             base.Awake();
         }
@@ -31,7 +31,7 @@ namespace Ixrero.Audio
         {
             if (m_sound != null)
             {
-                m_playbackContext = m_sound.Play(m_audioSourceProvider ?? m_audioManager, transform.position);
+                m_playbackContext = m_sound.Play((m_audioSourceProvider as Object) != null ? m_audioSourceProvider : m_audioManager, transform.position);
             }
         }
 

@@ -164,8 +164,9 @@ namespace Ixrero.Audio
 			}
 
 			// If the object was disabled during the delay, nothing plays and m_playCount stays
-			// unchanged, so an ignored first trigger is still pending.
-			if( m_startDelay > 0 && ! isActiveAndEnabled )
+			// unchanged, so an ignored first trigger is still pending. A Disable event plays
+			// although its object is disabled.
+			if( m_startDelay > 0 && ! isActiveAndEnabled && m_playEvent != Event.Disable )
 			{
 				yield break;
 			}

@@ -102,6 +102,11 @@ public class SoundCueTests : SceneTest
         Assert.NotNull(cue.Play(m, Vector3.zero));
         Assert.Equal(2, Playing(m).Length);
         Assert.True(second.IsPlaying());
+
+        props.m_throttle = 0;
+        StandInEngine.RunSeconds(11f);
+        cue.Play(m, Vector3.zero);
+        Assert.Single((System.Collections.IEnumerable)Get(cue, "m_playingInstances"));
     }
 
     [Fact]

@@ -70,6 +70,9 @@ public class SoundTriggerTests : SceneTest
         Assert.Equal(0, Plays(m));
         StandInEngine.RunSeconds(0.2f);
         Assert.Equal(1, Plays(m));
+        Trigger(Event.Disable, Event.None, x => x.m_startDelay = 0.5f).gameObject.SetActive(false);
+        StandInEngine.RunSeconds(0.6f);
+        Assert.Equal(1, Plays(m));
 
         var t = Trigger(Event.Enable, Event.None, x => x.m_ignoreFirst = x.m_destroyGameObjectOnPlay = true);
         StandInEngine.RunFrame();
@@ -85,6 +88,10 @@ public class SoundTriggerTests : SceneTest
         StandInEngine.RunFrame();
         Assert.Equal(0, Plays(m));
         Assert.True(t.GetComponent<AudioSource>().isPlaying);
+        UnityEngine.Object.Destroy(t.GetComponent<SingleAudioSource>());
+        StandInEngine.RunFrame();
+        t.Play();
+        Assert.Equal(1, Plays(m));
     }
 
     [Fact]
