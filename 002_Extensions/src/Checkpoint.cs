@@ -47,8 +47,8 @@ public class Checkpoint : MonoBehaviour
         OnScreenFadedToBlack?.Invoke();
 
         // This uses the static active checkpoint, which need not be this one, so any checkpoint
-        // can run the sequence.
-        player.RespawnAt(ActiveCheckpoint.transform.position);
+        // can run the sequence. With none active, the player stays where it is.
+        if (ActiveCheckpoint != null) player.RespawnAt(ActiveCheckpoint.transform.position);
         
         yield return new WaitForSeconds(1f);
 

@@ -145,6 +145,7 @@ public class DataBindingArray : MonoBehaviour
 
 	protected void UnregisterEvents()
 	{
+		IDataSource.OnDataSourceAdded -= new IDataSource.DataSourceCallback(this.OnDataSourceAdded);
 		if (this.m_sourceValue != null)
 		{
 			this.m_sourceValue.ValueChanged -= this.SourceValueChanged;

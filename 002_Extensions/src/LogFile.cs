@@ -64,7 +64,7 @@ public class LogFile : MonoBehaviour
         TrimLogFile(FileName, 2500);
         OpenFile();
 
-        // Every Unity console message is mirrored into the file; the handler is never removed.
+        // Every Unity console message is mirrored into the file until this logger is destroyed.
         Application.logMessageReceived += LogMessageReceived;
     }
 
@@ -139,6 +139,7 @@ public class LogFile : MonoBehaviour
     void OnDestroy()
     {
         s_wasDestroyed = true;
+        Application.logMessageReceived -= LogMessageReceived;
         CloseFile();
     }
 

@@ -71,11 +71,11 @@ public static class MathUtil
     }
 
     /// <summary>
-    /// This only flags NaN or components that sum to zero, so some non-unit quaternions still pass.
+    /// This only flags NaN or all-zero components, so some non-unit quaternions still pass.
     /// </summary>
     public static bool IsValid(this Quaternion quaternion)
     {
-        float sum = quaternion.x + quaternion.y + quaternion.z + quaternion.w;
+        float sum = Mathf.Abs(quaternion.x) + Mathf.Abs(quaternion.y) + Mathf.Abs(quaternion.z) + Mathf.Abs(quaternion.w);
 
         var isNan = float.IsNaN(sum);        
         var isZero = Mathf.Abs(sum) <= 0.0f; 

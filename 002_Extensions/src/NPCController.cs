@@ -138,8 +138,8 @@ public class NPCController : MonoBehaviour
         }
 
         // HandlePatrol requests the same state every frame, so an unchanged request must not
-        // restart the clip.
-        if (currentAnimation == state)
+        // restart the clip. An empty request stands for Movement, which is stored by name.
+        if (currentAnimation == (string.IsNullOrEmpty(state) ? "Movement" : state))
         {
             return;
         }
@@ -284,9 +284,9 @@ public class NPCController : MonoBehaviour
         // A waiting NPC feeds zeros so the blend tree idles even if the agent still reports a
         // velocity.
         Vector3 localVel = navMeshController.IsWaiting ? Vector3.zero : transform.InverseTransformDirection(animVel);
-        if (playerDetector.CurrentAlertState == PlayerDetector.AlertState.Alert)
+        if (playerDetector.CurrentAlertState == PlayerDetector.AlertState.Alert && runOnAlert)
         {
-            // Moving straight ahead gives Forward 1 normally and 2 when alerted.
+            // Moving straight ahead gives Forward 1 normally and 2 when running on alert.
             localVel *= 2.0f;
         }
 

@@ -13,6 +13,7 @@ public class NavMeshController : MonoBehaviour
     public Vector3 Velocity => agent.desiredVelocity;
     private Vector3 targetPosition;
     private bool usingCustomTargetPosition = false;
+    private int badWaypointsInARow = 0;
 
     /// <summary>
     /// Measured against the target after it was snapped to the navmesh, not the requested position.
@@ -58,17 +59,19 @@ public class NavMeshController : MonoBehaviour
     public void SetTargetPosition(Vector3 pos, bool customPosition = true)
     {
         // Snaps the target to the navmesh within 1 unit. If nothing is found, a custom target is
-        // dropped and the old one kept, while a waypoint is logged and the next waypoint tried.
+        // dropped and the old one kept, while a waypoint is logged and the next waypoint tried,
+        // until as many waypoints in a row as the path holds have failed.
         if (UnityEngine.AI.NavMesh.SamplePosition(pos, out var navMeshHit, 1.0f, UnityEngine.AI.NavMesh.AllAreas))
         {
             targetPosition = navMeshHit.position;
             usingCustomTargetPosition = customPosition;
+            badWaypointsInARow = 0;
             agent.SetDestination(targetPosition);
         }
         else if (!customPosition)
         {
             Debug.LogError(string.Format("Bad waypoint placement at {0}", patrolPath.GetCurrentWaypoint()), patrolPath);
-            GetPatrolPosition(true);
+            if (++badWaypointsInARow < patrolPath.Waypoints.Count) GetPatrolPosition(true);
         }
     }
 

@@ -41,7 +41,7 @@ public class PlayerCameraControllerAlt1 : MonoBehaviour
         // Horizontal mouse changes yaw. Vertical mouse changes pitch with the sign flipped,
         // because a positive Euler x tilts the view down.
         m_lookEulerDeg.y += lookDelta.x;
-        m_lookEulerDeg.x -= lookDelta.y;
+        m_lookEulerDeg.x = Mathf.Clamp(m_lookEulerDeg.x - lookDelta.y, PitchMin, PitchMax);
         Quaternion targetRotation = Quaternion.Euler(m_lookEulerDeg);
         transform.rotation = targetRotation;
         Vector3 dirLook = transform.forward;
@@ -53,7 +53,7 @@ public class PlayerCameraControllerAlt1 : MonoBehaviour
             cameraTargetPosition = ray.point + ray.normal * 0.25f;
 
         Debug.DrawLine(transform.position, cameraTargetPosition, Color.green);
-        float dist = m_dist;
+        float dist = CameraDist;
         // Check against collision
         if (Physics.Raycast(cameraTargetPosition, -dirLook, out RaycastHit hit, CameraDist))
         {

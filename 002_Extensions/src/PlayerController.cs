@@ -270,11 +270,13 @@ public class PlayerController : MonoBehaviour
             // Add extra downward gravity to keep player on floor
             Vector3 floorStickGravityDir = m_averageFloorNormal * -1f;
             // Pushes into the surface along the normal so the body stays on walls and ceilings.
-            Vector3 veloctyExtraGravity = floorStickGravityDir * FloorStickGravity - m_rigidBody.velocity;
-            m_rigidBody.AddForce(veloctyExtraGravity);
+            Vector3 veloctyExtraGravity = floorStickGravityDir * FloorStickGravity;
+            // Forces are added once per rendered frame, so each is scaled by the frame's share of a
+            // physics step; their sum per physics step then does not depend on the frame rate.
+            m_rigidBody.AddForce(veloctyExtraGravity * (Time.deltaTime / Time.fixedDeltaTime));
 
             // Add force to reach full velocity, only when grounded
-            m_rigidBody.AddForce(velocityFullMove);
+            m_rigidBody.AddForce(velocityFullMove * (Time.deltaTime / Time.fixedDeltaTime));
             m_noGroundFrames = 0;
         }
 
@@ -285,7 +287,7 @@ public class PlayerController : MonoBehaviour
             // Apply gravity in opposite direction to floor normal
             Vector3 gravityAppliedVelocity = gravityDir * Gravity - m_rigidBody.velocity;
             // In the air, gravity still points against the last floor normal, not world down.
-            m_rigidBody.AddForce(gravityAppliedVelocity);
+            m_rigidBody.AddForce(gravityAppliedVelocity * (Time.deltaTime / Time.fixedDeltaTime));
         }
 
         Animator.SetFloat("Anim_Magnitude", m_rigidBody.velocity.magnitude);
@@ -317,7 +319,8 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Aims at whatever the camera's centre ray hits. With no hit, it throws forward and up at 45°.
+    /// Aims at whatever the camera's centre ray hits past the player and the held object. With no
+    /// hit, it throws forward and up at 45°.
     /// VelocityChange ignores mass, so every object gains the same ThrowForce speed.
     /// </summary>
     private void ThrowHeldObject()
@@ -342,7 +345,13 @@ public class PlayerController : MonoBehaviour
             {
                 Vector3 throwForce = (transform.forward + transform.up).normalized;
                 
-                if (Physics.Raycast(Camera.main.transform.position, Camera.main.transform.forward, out RaycastHit hit, float.MaxValue, ~0, QueryTriggerInteraction.Ignore))
+                Vector3 rayStart = Camera.main.transform.position;
+                RaycastHit hit;
+                // The ray goes on through the player and the held object, so the throw aims at what
+                // lies beyond them.
+                while (Physics.Raycast(rayStart, Camera.main.transform.forward, out hit, float.MaxValue, ~0, QueryTriggerInteraction.Ignore) && (hit.rigidbody == m_rigidBody || hit.rigidbody == heldBody))
+                    rayStart = hit.point + Camera.main.transform.forward * 0.01f;
+                if (hit.collider != null)
                 {
                     throwForce = (hit.point - transform.position).normalized;
                 }
@@ -438,6 +447,7 @@ public class PlayerController : MonoBehaviour
         DropHeldObject();
         m_averageFloorNormal = Vector3.up;
         m_rigidBody.position = pos;
+        m_rigidBody.velocity = Vector3.zero;
         transform.rotation = Quaternion.identity;
     }
 

@@ -4,6 +4,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
+        /// <summary>The physics step's length: the stand-in runs one physics step per frame.</summary>
+        public static float fixedDeltaTime => StandInEngine.FrameTime;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }

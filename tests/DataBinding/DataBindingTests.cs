@@ -145,6 +145,14 @@ public class DataBindingTests : SceneTest
         Src.Instance.Order.SetValue(new[] { Idx(1) });
         StandInEngine.RunFrames(2);
         Assert.Equal("d", Names(a));
+
+        var gone = List(Template("Row"));
+        gone.m_itemPrefab.m_dataPath = "GoneSrc/Items";
+        gone.gameObject.SetActive(true);
+        Object.Destroy(gone.gameObject);
+        StandInEngine.RunFrame();
+        IDataSource.Register("GoneSrc", new Src());
+        Assert.Null(Get(gone, "m_sourceValue"));
     }
 
     [Fact]

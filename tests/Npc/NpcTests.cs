@@ -60,8 +60,12 @@ public class NpcTests : SceneTest
         path.Waypoints.Add(new PatrolPath.Waypoint { Position = new Vector3(0f, 0f, 2f), Rotation = Quaternion.Euler(0f, 90f, 0f), WaitTime = 1f, AnimationName = "Chat", AnimationRandomNumber = 3 });
         path.Waypoints.Add(new PatrolPath.Waypoint { Position = new Vector3(2f, 0f, 2f) });
         npc.GetComponent<NavMeshController>().patrolPath = path;
+        var lost = Npc(new Vector3(9f, 0f, -9f));
+        lost.GetComponent<NavMeshController>().patrolPath = lost.gameObject.AddComponent<PatrolPath>();
+        lost.GetComponent<PatrolPath>().Waypoints.Add(new PatrolPath.Waypoint { Position = new Vector3(9f, 5f, 0f), WaitTime = 1f });
 
         StandInEngine.RunFrames(10);
+        Near(new Vector3(9f, 0f, -9f), lost.transform.position);
         Near(new Vector3(0f, 0f, 0.8f), npc.transform.position);
         Assert.True(Anim(npc).GetCurrentAnimatorStateInfo(0).IsName("Movement"));
         Assert.True(Anim(npc).LookAtWeights.x > 0.5f);
@@ -154,7 +158,7 @@ public class NpcTests : SceneTest
         Assert.Equal(Yellow, cone.material.color);
         StandInEngine.RunSeconds(0.3f);
         Assert.Equal(Red, cone.material.color);
-        Assert.Equal(2f, Anim(npc).GetFloat("Forward"), 3);
+        Assert.Equal(1f, Anim(npc).GetFloat("Forward"), 3);
         for (int i = 0; i < 200 && p.transform.position.z > -10f; i++) { StandInEngine.RunFrame(); }
         Near(Vector3.zero, npc.transform.position, 1e-4f);
         StandInEngine.RunSeconds(2f);
@@ -175,7 +179,7 @@ public class NpcTests : SceneTest
         Assert.True(dest.y == 0f && dest.magnitude <= 25f, dest.ToString());
         Near((dest - new Vector3(40f, 0f, 0f)).normalized * 0.24f, fleer.transform.position - new Vector3(40f, 0f, 0f));
         StandInEngine.RunFrames(30);
-        Assert.True(Anim(fleer).GetFloat("Forward") > 1.99f);
+        Assert.Equal(1f, Anim(fleer).GetFloat("Forward"), 2);
     }
 
     static void Shoot(GameObject go, float x, float z, Vector3 v, float mass = 1f)

@@ -61,7 +61,7 @@ public class PlayerCameraTests : SceneTest, IDisposable
         var main = PlayerRig.MainCamera("Main").transform;
         var player = new GameObject("Player").transform;
         var c = Node("Orbit", Node("Pivot", player), V(0, 0, -4)).gameObject.AddComponent<PlayerCameraControllerAlt1>();
-        Set(c, ("Player", player), ("MinDist", 0.5f), ("CameraSphereRadius", 0.3f));
+        Set(c, ("Player", player), ("MinDist", 0.5f), ("CameraSphereRadius", 0.3f), ("PitchMin", -30f), ("PitchMax", 60f));
         c.CameraDist = 4f;
         c.CameraVertOffset = 1.5f;
         RunFrame();
@@ -77,5 +77,11 @@ public class PlayerCameraTests : SceneTest, IDisposable
         RunFrame();
         Near(V(-1.7f, 0.35f, 0), main.position);
         Assert.Equal(c.transform.rotation, main.rotation);
+        Input.SetAxis("Mouse Y", -50f);
+        RunFrames(3);
+        Assert.Equal(60f, main.eulerAngles.x, 2);
+        Input.SetAxis("Mouse Y", 100f);
+        RunFrames(2);
+        Assert.Equal(330f, main.eulerAngles.x, 2);
     }
 }

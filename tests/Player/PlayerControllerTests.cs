@@ -16,7 +16,7 @@ public class PlayerControllerTests : SceneTest
         var rb = p.GetComponent<Rigidbody>();
         Input.SetKey(KeyCode.W, true);
         RunSeconds(1.5f);
-        Near(V(0, 0, 3.6f), rb.velocity);
+        Near(V(0, 0, 4), rb.velocity);
         Assert.Equal(rb.velocity.magnitude, p.GetComponent<Animator>().GetFloat("Anim_Magnitude"));
         Input.SetKey(KeyCode.W, false);
         Input.SetKey(KeyCode.A, true);
@@ -24,10 +24,10 @@ public class PlayerControllerTests : SceneTest
         RunFrame();
         Assert.InRange(rb.velocity.y, -0.01f, 0.01f);
         RunSeconds(1.5f);
-        Near(V(-3.6f, 0, 0), rb.velocity);
+        Near(V(-4, 0, 0), rb.velocity);
         Assert.Equal(0.5f, p.transform.position.y, 2);
         Input.SetKey(KeyCode.A, false);
-        RunSeconds(2f);
+        RunSeconds(2.5f);
         Assert.InRange(p.GetComponent<Animator>().GetFloat("Anim_Magnitude"), 0f, 0.05f);
     }
 
@@ -88,6 +88,15 @@ public class PlayerControllerTests : SceneTest
         var v = a.GetComponent<Rigidbody>().velocity;
         Assert.Equal(p.ThrowForce, v.magnitude, 1);
         Assert.InRange(Vector3.Angle(v, target.position - p.transform.position), 0f, 3f);
+
+        Click(0);
+        var held = p.GetComponent<SpringJoint>().connectedBody;
+        target.position = V(0, 0.5f, 8);
+        Camera.main.transform.position = V(0, 0.5f, -3);
+        Camera.main.transform.LookAt(target);
+        held.velocity = Vector3.zero;
+        Click(0);
+        Assert.InRange(Vector3.Angle(held.velocity, Vector3.forward), 0f, 3f);
     }
 
     [Fact]
@@ -103,6 +112,12 @@ public class PlayerControllerTests : SceneTest
         Assert.Same(active, Checkpoint.ActiveCheckpoint);
         var runner = new GameObject("Other").AddComponent<Checkpoint>();
         var alpha = DataSource<MissionsDataSource>.Instance.FadeToBlackAlpha;
+        Checkpoint.ActiveCheckpoint = null;
+        runner.RunRespawnSequence();
+        RunSeconds(2f);
+        Assert.True(alpha.GetTypedValue() <= 0f && p.enabled);
+        active.MakeActive();
+        p.GetComponent<Rigidbody>().velocity = V(3, 0, 0);
         (float alpha, bool enabled) atBlack = default;
         runner.OnScreenFadedToBlack.AddListener(() => atBlack = (alpha.GetTypedValue(), p.enabled));
         p.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
