@@ -250,6 +250,10 @@ public class PlayerController : MonoBehaviour
         transform.rotation = Quaternion.FromToRotation(transform.up, targetDir) * transform.rotation;
         bool isOnGround = CheckOnGround(out m_groundGameObject);
 
+        // Forces are added once per rendered frame, so each is scaled by the frame's share of a
+        // physics step; their sum per physics step then does not depend on the frame rate.
+        float physicsStepShare = Time.deltaTime / Time.fixedDeltaTime;
+
         if (  (lipProbed || groundProbed || isOnGround) && m_dropTimer <= 0f)
         {
             float groundNormalDot = Mathf.Max(0.1f, Mathf.Abs(Vector3.Dot(m_averageFloorNormal, transform.up)));
@@ -271,12 +275,10 @@ public class PlayerController : MonoBehaviour
             Vector3 floorStickGravityDir = m_averageFloorNormal * -1f;
             // Pushes into the surface along the normal so the body stays on walls and ceilings.
             Vector3 veloctyExtraGravity = floorStickGravityDir * FloorStickGravity;
-            // Forces are added once per rendered frame, so each is scaled by the frame's share of a
-            // physics step; their sum per physics step then does not depend on the frame rate.
-            m_rigidBody.AddForce(veloctyExtraGravity * (Time.deltaTime / Time.fixedDeltaTime));
+            m_rigidBody.AddForce(veloctyExtraGravity * physicsStepShare);
 
             // Add force to reach full velocity, only when grounded
-            m_rigidBody.AddForce(velocityFullMove * (Time.deltaTime / Time.fixedDeltaTime));
+            m_rigidBody.AddForce(velocityFullMove * physicsStepShare);
             m_noGroundFrames = 0;
         }
 
@@ -287,7 +289,7 @@ public class PlayerController : MonoBehaviour
             // Apply gravity in opposite direction to floor normal
             Vector3 gravityAppliedVelocity = gravityDir * Gravity - m_rigidBody.velocity;
             // In the air, gravity still points against the last floor normal, not world down.
-            m_rigidBody.AddForce(gravityAppliedVelocity * (Time.deltaTime / Time.fixedDeltaTime));
+            m_rigidBody.AddForce(gravityAppliedVelocity * physicsStepShare);
         }
 
         Animator.SetFloat("Anim_Magnitude", m_rigidBody.velocity.magnitude);
